@@ -1,0 +1,69 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Threading;
+using System.Threading.Tasks;
+using ABLEWeb.Exceptions;
+using ABLEWeb.Models;
+using ABLEWeb.Services;
+
+namespace ABLEWeb.HttpMessageHandlers
+{
+    public class ApiErrorResponseHttpMessageHandler : ErrorResponseHttpMessageHandler
+    {
+        private readonly IAuthService AuthService;
+
+        public ApiErrorResponseHttpMessageHandler(IAuthService authService)
+        {
+            AuthService = authService;
+        }
+
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            HttpResponseMessage response = await base.SendAsync(request, cancellationToken);
+
+            // A 401 from the refresh endpoint itself is not retried, so a failed refresh cannot
+            // start another refresh.
+            if (!cancellationToken.IsCancellationRequested
+                && !request.RequestUri.AbsolutePath.Equals("/api/login/refresh", StringComparison.OrdinalIgnoreCase)
+                && response.StatusCode == HttpStatusCode.Unauthorized)
+            {
+                response = await RefreshUserSessionAsync(request, response, cancellationToken);
+            }
+
+            // Once cancellation is requested a failed response is returned as is, not thrown.
+            if (!cancellationToken.IsCancellationRequested && !response.IsSuccessStatusCode)
+            {
+                throw await CreateExceptionFromBadResponseAsync(response, cancellationToken);
+            }
+
+            return response;
+        }
+
+        private async Task<HttpResponseMessage> RefreshUserSessionAsync(HttpRequestMessage request, HttpResponseMessage response, CancellationToken cancellationToken)
+        {
+            // When no user is signed in the 401 passes through unchanged and becomes an error
+            // below.
+            if (await AuthService.LoggedInAsync(cancellationToken))
+            {
+                await AuthService.RefreshAsync(cancellationToken);
+
+                // Sends the same request object a second time; the retried response replaces the
+                // 401 and goes through the error check that follows.
+                response = await base.SendAsync(request, cancellationToken);
+            }
+
+            return response;
+        }
+
+        private async Task<HttpResponseException> CreateExceptionFromBadResponseAsync(HttpResponseMessage response, CancellationToken cancellationToken = default)
+        {
+            // Expects the error body to be JSON in ApiErrorResponse form; its Error text becomes
+            // the exception message.
+            ApiErrorResponse apiError = await response.Content.ReadFromJsonAsync<ApiErrorResponse>(null, cancellationToken);
+
+            return new HttpResponseException(response.StatusCode, apiError.Error);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using MShortt.NET.Helpers.Exceptions;
+using System.Diagnostics.CodeAnalysis;
+
+namespace ABLEWeb.Models
+{
+    public readonly struct AuthTokens: IEquatable<AuthTokens>
+    {
+        public string AccessToken { get; }
+        public string RefreshToken { get; }
+
+        /// <summary>
+        /// Equal only when both token strings match exactly, using ordinal comparison.
+        /// </summary>
+        public bool Equals(AuthTokens other)
+        {
+            return this.AccessToken == other.AccessToken &&
+                this.RefreshToken == other.RefreshToken;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using ABLEWeb.Models;
+using ABLEWeb.Shared.Components;
+
+namespace ABLEWeb.Pages.NewsBuilder
+{
+    public partial class NewsContent
+    {
+    }
+}

@@ -1,0 +1,83 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace ABLEWeb.Shared.Components;
+
+/// <summary>
+/// Shows a linear Telerik stepper with TotalSteps steps, all disabled so the user cannot click
+/// between steps.
+/// </summary>
+public class StepBar : ComponentBase
+{
+	[Parameter]
+	public int CurrentStep { get; set; }
+
+	[Parameter]
+	public int TotalSteps { get; set; }
+
+	[Parameter]
+	public EventCallback<int> CurrentStepChanged { get; set; }
+
+	/// <summary>
+	/// Both limits are checked only at first initialisation. Later parameter changes are not
+	/// rechecked here.
+	/// </summary>
+	protected override void OnInitialized()
+	{
+		ValidateTotalSteps();
+		ValidateCurrentStep();
+	}
+
+	protected override void BuildRenderTree(RenderTreeBuilder __builder)
+	{
+		__builder.OpenComponent<Telerik.Blazor.Components.TelerikStepper>(0);
+		__builder.AddAttribute(1, "Value", CurrentStep);
+		__builder.AddAttribute(2, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<int>(this, HandleStepChangedAsync));
+		__builder.AddAttribute(3, "Linear", true);
+		__builder.AddAttribute(4, "StepperSteps", (RenderFragment)(__builder2 =>
+		{
+			// Every step shares one sequence number, which is valid because each loop pass adds
+			// the same component shape.
+			for (int i = 0; i < TotalSteps; i++)
+			{
+				__builder2.OpenComponent<Telerik.Blazor.Components.StepperStep>(5);
+				__builder2.AddAttribute(6, "Disabled", true);
+				__builder2.CloseComponent();
+			}
+		}));
+		__builder.CloseComponent();
+	}
+
+	/// <summary>
+	/// The parent is notified before the new step is checked, so an out-of-range step is reported
+	/// to it before the exception is thrown.
+	/// </summary>
+	private async Task HandleStepChangedAsync(int newStep)
+	{
+		CurrentStep = newStep;
+		if (CurrentStepChanged.HasDelegate)
+		{
+			await CurrentStepChanged.InvokeAsync(newStep);
+		}
+
+		ValidateCurrentStep();
+	}
+
+	private void ValidateTotalSteps()
+	{
+		if (TotalSteps < 1)
+		{
+			throw new ArgumentOutOfRangeException(nameof(TotalSteps), "Cannot be less than 1.");
+		}
+	}
+
+	private void ValidateCurrentStep()
+	{
+		// Only the upper bound is enforced. For example, with TotalSteps 3, a CurrentStep of 4
+		// throws, but 0 or a negative value does not.
+		if (CurrentStep > TotalSteps)
+		{
+			throw new ArgumentOutOfRangeException(nameof(CurrentStep), "Cannot be greater than TotalSteps.");
+		}
+	}
+}
