@@ -6,7 +6,7 @@ namespace ABLEWeb
     /// Empty partial base that the framework pairs with _Imports.razor; it holds no members of its
     /// own.
     /// </summary>
-    public class _Imports : global::Microsoft.AspNetCore.Components.ComponentBase
+    public partial class _Imports
     {
     }
 }

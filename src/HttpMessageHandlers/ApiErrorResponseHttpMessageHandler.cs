@@ -61,7 +61,7 @@ namespace ABLEWeb.HttpMessageHandlers
         {
             // Expects the error body to be JSON in ApiErrorResponse form; its Error text becomes
             // the exception message.
-            ApiErrorResponse apiError = await response.Content.ReadFromJsonAsync<ApiErrorResponse>(null, cancellationToken);
+            ApiErrorResponse apiError = await response.Content.ReadFromJsonAsync<ApiErrorResponse>(cancellationToken);
 
             return new HttpResponseException(response.StatusCode, apiError.Error);
         }

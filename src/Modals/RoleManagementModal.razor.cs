@@ -15,6 +15,7 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Blazored.Modal.Services;
+using ComponentState = ABLEWeb.Enums.ComponentState;
 
 namespace ABLEWeb.Modals
 {
@@ -398,8 +399,8 @@ namespace ABLEWeb.Modals
             // the lookup.
             var standalone = await OrganisationService.StandaloneOrganisationAsync(ParentOrganisation.Code, ABLEVersion);
             var children = await OrganisationService.GetChildOrganisationIdentifiersAsync(ParentOrganisation.Code
-                                                                                          , includeOrganisations: !standalone
-                                                                                          , includeServicePoints: !standalone
+                                                                                          , includeParentOrganisation: !standalone
+                                                                                          , includeAuthorityOrganisations: !standalone
                                                                                           , ABLEVersion);
 
             childOrganisations.AddRange(children);

@@ -1,5 +1,6 @@
 using MShortt.NET.Helpers.Exceptions;
 using System.Diagnostics.CodeAnalysis;
+using System.Text.Json.Serialization;
 
 namespace ABLEWeb.Models
 {
@@ -7,6 +8,13 @@ namespace ABLEWeb.Models
     {
         public string AccessToken { get; }
         public string RefreshToken { get; }
+
+        [JsonConstructor]
+        public AuthTokens(string accessToken, string refreshToken)
+        {
+            AccessToken = accessToken;
+            RefreshToken = refreshToken;
+        }
 
         /// <summary>
         /// Equal only when both token strings match exactly, using ordinal comparison.

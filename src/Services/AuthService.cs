@@ -5,6 +5,7 @@ using ABLEWeb.Helpers;
 using ABLEWeb.Models;
 using Blazored.SessionStorage;
 using System.Linq.Expressions;
+using System.Net.Http.Json;
 using System.Reflection;
 
 namespace ABLEWeb.Services;

@@ -2,6 +2,7 @@ using ABLEWeb.Common.Enums;
 using ABLEWeb.Common.Models;
 using Blazored.SessionStorage;
 using Microsoft.AspNetCore.Components;
+using System.Net.Http.Json;
 
 namespace ABLEWeb.Services;
 

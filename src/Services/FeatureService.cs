@@ -42,8 +42,8 @@ namespace ABLEWeb.Services
         public async Task<IEnumerable<ABLE3Feature>?> GetABLE3OrganisationFeaturesAsync(string organisationCode, CancellationToken cancellationToken = default)
         {
             // The version is part of the key, so cached ABLE 3 and ABLE 4 feature lists for one
-            // organisation do not collide. For example, the key might be "features-Three-ORG1".
-            string browserStorageKey = $"features-{ABLEVersion.Three}-{organisationCode}";
+            // organisation do not collide. For example, the key might be "features-ABLE3-ORG1".
+            string browserStorageKey = $"features-{ABLEVersion.ABLE3}-{organisationCode}";
             ValueTask<bool> doesBrowserStorageKeyExist = SessionStorageService.ContainKeyAsync(browserStorageKey);
 
             // A cache hit returns before the sign-in check, so cached features are served even
@@ -60,7 +60,7 @@ namespace ABLEWeb.Services
                 throw new NoLoginException();
             }
 
-            string httpClientName = HttpClientMetadata.WebApi.GetName(ABLEVersion.Three);
+            string httpClientName = HttpClientMetadata.WebApi.GetName(ABLEVersion.ABLE3);
             HttpClient httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", tokens.AccessToken);
             IEnumerable<ABLE3Feature>? features = null;
 
@@ -88,7 +88,7 @@ namespace ABLEWeb.Services
         /// <exception cref="NoLoginException">The user is not currently signed in.</exception>
         public async Task<IEnumerable<ABLE4Feature>?> GetABLE4OrganisationFeaturesAsync(string organisationCode, CancellationToken cancellationToken = default)
         {
-            string browserStorageKey = $"features-{ABLEVersion.Four}-{organisationCode}";
+            string browserStorageKey = $"features-{ABLEVersion.ABLE4}-{organisationCode}";
             ValueTask<bool> doesBrowserStorageKeyExist = SessionStorageService.ContainKeyAsync(browserStorageKey);
 
             if (await doesBrowserStorageKeyExist)
@@ -103,7 +103,7 @@ namespace ABLEWeb.Services
                 throw new NoLoginException();
             }
 
-            string httpClientName = HttpClientMetadata.WebApi.GetName(ABLEVersion.Four);
+            string httpClientName = HttpClientMetadata.WebApi.GetName(ABLEVersion.ABLE4);
             HttpClient httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", tokens.AccessToken);
             IEnumerable<ABLE4Feature>? features = null;
 
@@ -123,7 +123,7 @@ namespace ABLEWeb.Services
         /// </summary>
         public async Task<bool> HasTeachHubAsync(ABLEVersion ableVersion, string organisationCode, string? roleId = null, CancellationToken cancellationToken = default)
         {
-            if (ableVersion == ABLEVersion.Four)
+            if (ableVersion == ABLEVersion.ABLE4)
             {
                 string httpClientName = HttpClientMetadata.WebApi.GetName(ableVersion);
                 // A null roleId is sent as an empty "roleId=". The call needs no token.

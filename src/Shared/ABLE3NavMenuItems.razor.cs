@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using ABLEWeb.Common.Enums;
 using ABLEWeb.Enums;
-using ABLEWeb.Helpers.Feature;
 using ABLEWeb.Services;
 using Microsoft.AspNetCore.Components;
 

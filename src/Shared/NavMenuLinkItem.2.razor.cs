@@ -10,7 +10,7 @@ namespace ABLEWeb.Shared;
 /// Sidebar entry that navigates through NavLink and is highlighted when the current address
 /// matches.
 /// </summary>
-public class NavMenuLinkItem : NavMenuItem
+public partial class NavMenuLinkItem : NavMenuItem
 {
     [Parameter, EditorRequired]
     public string? Link { get; set; }

@@ -12,13 +12,7 @@ public partial class NavMenuLinkItem : NavMenuItem
     public string SubText { get; set; }
 
     [Parameter] 
-    public string Link { get; set; }
-
-    [Parameter] 
     public bool IsAbsoluteLink { get; set; }
-
-    [Parameter] 
-    public string Class { get; set; } = "";
 
     [Parameter] 
     public bool IsSmallPreviewCard { get; set; }

@@ -24,7 +24,7 @@ public class PageTemplate : ComponentBase
 {
     #region Properties
     [Inject]
-    private PrivevioComponentLibrary.Loader.PrivevioLoaderService LoaderService { get; set; }
+    private IneqeComponentLibrary.Loader.IneqeLoaderService LoaderService { get; set; }
     [Inject]
     private IAzureFunctionsService AzureFunctionsService { get; set; }
     [Inject]

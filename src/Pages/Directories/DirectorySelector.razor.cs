@@ -34,13 +34,13 @@ public class DirectorySelector: FeaturePage
     private IDictionary<string, string> ViewableDirectoriesTypes;
 
     /// <summary>
-    /// PageTemplate is given only PLUS as a supported version.
+    /// PageTemplate is given only ABLE4 as a supported version.
     /// </summary>
     public DirectorySelector()
     {
         SupportedABLEVersions = new List<ABLEVersion>
         {
-            ABLEVersion.PLUS
+            ABLEVersion.ABLE4
         };
     }
 
@@ -71,6 +71,7 @@ public class DirectorySelector: FeaturePage
         string parentOrganisationCode = await AuthService.GetClaimAsync<string>(x => x.DomainParentOrganisationCode);
         var userProfile = await OrganisationService.GetCurrentOrganisationAndRoleAsync();
         ABLEVersion aBLEVersion = await AuthService.GetABLEVersionAsync();
+        CurrentOrganisationCountry = await OrganisationService.GetCountryAsync(currentOrganisationCode, aBLEVersion);
         ViewableDirectoriesTypes = await DirectoryService.GetViewableDirectoriesByRoleIdAsync(currentOrganisationCode, userProfile.Role.Id, aBLEVersion, parentOrganisationCode);
 
         // Rebuilt on every initialization so cards never pile up. With no matching keys the list

@@ -14,8 +14,8 @@ using Blazored.Modal.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using QuateNex.NET.Helpers.Exceptions;
-using QuateNex.NET.Helpers.Extensions;
+using MShortt.NET.Helpers.Exceptions;
+using MShortt.NET.Helpers.Extensions;
 
 namespace ABLEWeb.Pages.QuickQuiz
 {

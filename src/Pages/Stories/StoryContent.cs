@@ -44,7 +44,7 @@ namespace ABLEWeb.Pages.Stories
 
         public StoryContent() : base()
         {
-            SupportedABLEVersions = new List<ABLEVersion>() { ABLEVersion.DYNAMO };
+            SupportedABLEVersions = new List<ABLEVersion>() { ABLEVersion.ABLE4 };
         }
 
         /// <summary>

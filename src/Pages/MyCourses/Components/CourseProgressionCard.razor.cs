@@ -1,5 +1,4 @@
 using ABLEWeb.Models;
-using ABLEWeb.Pages.MyAssessments;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -188,7 +187,7 @@ public class CourseProgressionCard : ComponentBase
             // above 0. Every other navigation style allows all pages.
             return Course.NavigationStyle switch
             {
-                NavigationStyle.Linear => 
+                CourseNavigationStyle.Linear => 
                     // Select next available page
                     (targetIndex > 0 && Progress!.PageCompleted(Pages[targetIndex-1].Title))
                     || 

@@ -1,0 +1,68 @@
+using ABLEWeb.Helpers;
+using ABLEWeb.Services;
+using ABLEWeb.StandIn;
+using Blazored.LocalStorage;
+using Blazored.Modal;
+using Blazored.SessionStorage;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
+
+namespace ABLEWeb.Tests;
+
+/// <summary>
+/// One test's world: the stand-in server on loopback ports and a bUnit context holding the app's
+/// own services and named clients, pointed at that server.
+/// </summary>
+public abstract class AppTest : BunitContext, IAsyncLifetime
+{
+    static AppTest()
+    {
+        // The first request of a run starts both servers cold; the default second is too short.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+    }
+
+    protected StandInServer Server { get; private set; } = null!;
+    protected FakeBrowser Browser { get; } = new();
+
+    /// <summary>The stand-in's access-token lifetime, in seconds.</summary>
+    protected virtual int? TokenLifetimeSeconds => null;
+
+    public async Task InitializeAsync()
+    {
+        Server = await StandInServer.StartAsync(accessTokenLifetimeSeconds: TokenLifetimeSeconds);
+        IConfiguration configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["HttpClients:AzureFunctions"] = Server.AzureFunctions.ToString(),
+            ["HttpClients:ABLE3"] = Server.ABLE3.ToString(),
+            ["HttpClients:ABLE4"] = Server.ABLE4.ToString(),
+        }).Build();
+
+        Services.AddSingleton<IJSRuntime>(Browser);
+        Services.AddBlazoredSessionStorage();
+        Services.AddBlazoredLocalStorage();
+        Services.AddBlazoredModal();
+        Services.AddTransient<IModalHelperService, ModalHelperService>();
+        new HttpClientConfigurer().Configure(Services, configuration);
+        Program.RegisterServices(Services);
+    }
+
+    async Task IAsyncLifetime.DisposeAsync()
+    {
+        await base.DisposeAsync();
+        await Server.DisposeAsync();
+    }
+
+    /// <summary>
+    /// Renders the page inside the modal host, as App.razor does, so the modals it shows are in
+    /// the markup.
+    /// </summary>
+    protected IRenderedComponent<CascadingBlazoredModal> RenderPage<TPage>(Action<ComponentParameterCollectionBuilder<TPage>>? parameters = null)
+        where TPage : IComponent
+    {
+        return Render<CascadingBlazoredModal>(host => host.AddChildContent<TPage>(parameters ?? (_ => { })));
+    }
+
+    protected string Url => Services.GetRequiredService<NavigationManager>().Uri;
+}
