@@ -1,4 +1,6 @@
+using ABLEWeb.Common.Enums;
 using ABLEWeb.Helpers;
+using ABLEWeb.Models;
 using ABLEWeb.Services;
 using ABLEWeb.StandIn;
 using Blazored.LocalStorage;
@@ -62,6 +64,21 @@ public abstract class AppTest : BunitContext, IAsyncLifetime
         where TPage : IComponent
     {
         return Render<CascadingBlazoredModal>(host => host.AddChildContent<TPage>(parameters ?? (_ => { })));
+    }
+
+    /// <summary>
+    /// Signs in as the Login page does: the tokens and claims go to session storage and, when the
+    /// user has one role, it becomes the current one.
+    /// </summary>
+    protected async Task SignInAsync(string email, string password, string parentOrganisationCode, ABLEVersion version)
+    {
+        var authService = Services.GetRequiredService<IAuthService>();
+        await authService.LogInAsync(new LoginAttemptDto { Email = email, Password = password, ParentOrganisationCode = parentOrganisationCode }, version);
+        var roles = await authService.GetClaimAsync(x => x.Organisations);
+        if (roles is not null && roles.Count() == 1)
+        {
+            await Services.GetRequiredService<IOrganisationService>().SetCurrentOrganisationAndRoleAsync(new OrganisationManagementDto(roles.First()));
+        }
     }
 
     protected string Url => Services.GetRequiredService<NavigationManager>().Uri;
