@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Threading;
 using System.Threading.Tasks;
@@ -49,8 +50,9 @@ namespace ABLEWeb.HttpMessageHandlers
             {
                 await AuthService.RefreshAsync(cancellationToken);
 
-                // Sends the same request object a second time; the retried response replaces the
-                // 401 and goes through the error check that follows.
+                // Sends the same request object a second time, now with the refreshed access token;
+                // the retried response replaces the 401 and goes through the error check that follows.
+                request.Headers.Authorization = new AuthenticationHeaderValue(HttpClientMetadata.WebApi.AuthorizationScheme, (await AuthService.GetTokensAsync(cancellationToken)).AccessToken);
                 response = await base.SendAsync(request, cancellationToken);
             }
 

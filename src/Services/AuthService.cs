@@ -165,8 +165,8 @@ public class AuthService : IAuthService {
         HttpResponseMessage response = cancellationToken.IsCancellationRequested ? null! : await httpClient!.SendAsync(request!, cancellationToken)!;
         if (cancellationToken.IsCancellationRequested is false) {
             // The new tokens come back in the X-Refresh-Token and Authorization response headers;
-            // First throws if either is absent.
-            string newRefreshToken = response.Headers.First(x => x.Key == "X-Refresh-Token").Value.First();
+            // First throws if either is absent. The browser gives custom header names in lower case.
+            string newRefreshToken = response.Headers.First(x => x.Key.Equals("X-Refresh-Token", StringComparison.OrdinalIgnoreCase)).Value.First();
             // The "Bearer" scheme word is removed without regard to case; any space after it stays
             // in the stored token.
             string newAccessToken = response.Headers.First(x => x.Key == "Authorization").Value.First().Replace("Bearer", string.Empty, StringComparison.OrdinalIgnoreCase);

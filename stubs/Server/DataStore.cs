@@ -264,7 +264,11 @@ public sealed class ApiStore
         return session.UserId;
     }
 
-    /// <summary>Swaps a user's refresh token for a new pair of tokens; null when it is not theirs.</summary>
+    /// <summary>
+    /// A new pair of tokens for a user's refresh token; null when it is not theirs. The used refresh token
+    /// stays valid until the session ends, as the app refreshes once for each request that got a 401 and
+    /// a page sends several of them at once.
+    /// </summary>
     public (string AccessToken, string RefreshToken)? Refresh(string userId, string? refreshToken)
     {
         if (refreshToken is null || !RefreshTokens.TryGetValue(refreshToken, out string? owner) || owner != userId)
@@ -272,7 +276,6 @@ public sealed class ApiStore
             return null;
         }
 
-        RefreshTokens.Remove(refreshToken);
         return IssueTokens(userId);
     }
 

@@ -303,7 +303,7 @@ public static class WebApi
     /// </summary>
     private static IEnumerable<JsonObject> Directories(ApiStore store, string org, string? parentCode, string? type)
     {
-        string[] codes = store.Lineage(org).Append(parentCode ?? string.Empty).ToArray();
+        string[] codes = store.Lineage(org).Append(parentCode ?? string.Empty).Distinct(StringComparer.OrdinalIgnoreCase).ToArray();
 
         return codes.SelectMany(code => store.List("directories").Where(x => Same(Str(x, "organisationCode"), code)))
             .Where(x => string.IsNullOrEmpty(type) || Same(Str(x, "type"), type));

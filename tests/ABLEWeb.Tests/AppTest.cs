@@ -11,6 +11,9 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
 
+// UserEvent is static: a sign-in in one test would reach another test's menu on its renderer.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ABLEWeb.Tests;
 
 /// <summary>

@@ -80,17 +80,14 @@ namespace ABLEWeb.Shared.Components
 					return "account";
 				}
 			}
-			else
+			bool goingToSplashPage = RouteData.PageType.IsSubclassOf(typeof(SplashPage));
+			if (goingToSplashPage && loggedIn)
 			{
-				bool goingToSplashPage = RouteData.PageType.IsSubclassOf(typeof(SplashPage));
-				if (goingToSplashPage && loggedIn)
-				{
-					return "home";
-				}
-				else if (!goingToSplashPage && !loggedIn)
-				{
-					return string.Empty;
-				}
+				return "home";
+			}
+			else if (!goingToSplashPage && !loggedIn)
+			{
+				return string.Empty;
 			}
 			// Null means the visitor may stay on the requested page.
 			return null;

@@ -14,12 +14,6 @@ namespace ABLEWeb.Pages.NewsBuilder.Components
         [Inject]
         private NavigationManager NavigationManager { get; set; }
 
-        protected override void OnParametersSet()
-        {
-            if (Data is null)
-                throw new ArgumentNullException(nameof(Data));
-        }
-
         private void OpenArticle() => NavigationManager.NavigateTo($"/latestnews/{Data.Id}");
     }
 }

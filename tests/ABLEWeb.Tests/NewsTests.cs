@@ -1,0 +1,141 @@
+using System.Globalization;
+using ABLEWeb.Common.Enums;
+using ABLEWeb.Pages.NewsBuilder;
+using ABLEWeb.StandIn;
+using Blazored.Modal;
+
+namespace ABLEWeb.Tests;
+
+/// <summary>
+/// Latest news: the list with its category and date filters, the table view, and reading an article.
+/// </summary>
+public class NewsTests : AppTest
+{
+    private async Task<IRenderedComponent<CascadingBlazoredModal>> OpenLatestNewsAsync()
+    {
+        await SignInAsync("alex@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3);
+        var page = RenderPage<NewsBuilder>();
+        page.WaitForElement("h5.card-title");
+        return page;
+    }
+
+    private static string[] Titles(IRenderedComponent<CascadingBlazoredModal> page) =>
+        page.FindAll("h5.card-title").Select(x => x.TextContent.Trim()).Order().ToArray();
+
+    /// <summary>Titles of Riverside's articles in the category whose local publish date passes the test.</summary>
+    private string[] Expected(Func<DateTime, bool> test, string? category = null)
+    {
+        ApiStore store = Server.Data.Apis["ABLE3"];
+        lock (store.Sync)
+        {
+            return store.List("news").Where(x => ApiStore.Str(x, "organisationCode") == "RIVERSIDE")
+                .Where(x => category is null || x["categories"]!.AsArray().Any(c => (string?)c == category))
+                .Where(x => test(DateTime.Parse(ApiStore.Str(x, "publishDate")!, CultureInfo.InvariantCulture)))
+                .Select(x => ApiStore.Str(x, "title")!).Order().ToArray();
+        }
+    }
+
+    private static void PickDateMode(IRenderedComponent<CascadingBlazoredModal> page, string mode) => page.Find($"input[value={mode}]").Change(mode);
+
+    private static string PickerText(DateTime date) => date.ToString("yyyy-MM-ddTHH:mm", CultureInfo.InvariantCulture);
+
+    [Fact]
+    public async Task GridViewNarrowsByCategoryAndThisMonthAndOpensAnArticle()
+    {
+        var page = await OpenLatestNewsAsync();
+        DateTime now = DateTime.Now;
+        Assert.Equal(Expected(_ => true), Titles(page));
+        page.FindAll(".card.interactive").Single(x => x.TextContent.Contains("Winter Concert Tickets")).Click();
+        Assert.EndsWith("/latestnews/r-2", Url);
+
+        page.Find("select").Change("Sport");
+        Assert.Equal(Expected(_ => true, "Sport"), Titles(page));
+
+        PickDateMode(page, "ThisMonth");
+        Assert.Equal(Expected(x => x.Month == now.Month && x.Year == now.Year, "Sport"), Titles(page));
+    }
+
+    [Fact]
+    public async Task TableViewSortsSearchesAndViewOpensTheArticle()
+    {
+        var page = await OpenLatestNewsAsync();
+        page.FindAll("button").Single(x => x.TextContent.Contains("Table View")).Click();
+
+        Assert.Equal(["Title", "Categories", "Author", "Date", "Actions"], page.FindAll("th").Select(x => x.FirstChild!.TextContent.Trim()));
+        page.FindAll("button.k-grid-sort").Single(x => x.TextContent == "Date").Click();
+        Assert.Equal("Last Year's Prize Giving", page.Find("tbody td").TextContent);
+        page.FindAll("button.k-grid-sort").Single(x => x.TextContent.StartsWith("Date")).Click();
+        Assert.Equal("Sports Day Results", page.Find("tbody td").TextContent);
+
+        page.Find("input.k-searchbox").Input("concert");
+        Assert.Equal("Winter Concert Tickets", page.Find("tbody td").TextContent);
+        Assert.Single(page.FindAll("tbody tr"));
+        page.Find("tbody button").Click();
+        Assert.EndsWith("/latestnews/r-2", Url);
+    }
+
+    [Fact]
+    public async Task DateModesAndTheCustomRangeReset()
+    {
+        var page = await OpenLatestNewsAsync();
+        DateTime today = DateTime.Today;
+        DateTime weekStart = today.AddDays(-((7 + (int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek) % 7));
+
+        PickDateMode(page, "ThisWeek");
+        Assert.Equal(Expected(x => x.Date >= weekStart), Titles(page));
+        PickDateMode(page, "ThisMonth");
+        Assert.Equal(Expected(x => x.Month == today.Month && x.Year == today.Year), Titles(page));
+        PickDateMode(page, "ThisYear");
+        Assert.Equal(Expected(x => x.Year == today.Year), Titles(page));
+        PickDateMode(page, "All");
+        Assert.Equal(Expected(_ => true), Titles(page));
+
+        // Custom starts on the whole range; an end before the start resets the start, and vice versa.
+        PickDateMode(page, "Custom");
+        Assert.Equal(Expected(_ => true), Titles(page));
+        string earliest = page.FindAll("input.k-datetimepicker")[0].GetAttribute("value")!;
+        string latest = page.FindAll("input.k-datetimepicker")[1].GetAttribute("value")!;
+        DateTime end = DateTime.Now.AddDays(-10), start = DateTime.Now.AddDays(-5);
+        page.FindAll("input.k-datetimepicker")[1].Change(PickerText(end));
+        Assert.Equal(Expected(x => x <= end), Titles(page));
+        page.FindAll("input.k-datetimepicker")[0].Change(PickerText(start));
+        Assert.Equal(latest, page.FindAll("input.k-datetimepicker")[1].GetAttribute("value"));
+        Assert.Equal(Expected(x => x >= start), Titles(page));
+        page.FindAll("input.k-datetimepicker")[1].Change(PickerText(end));
+        Assert.Equal(earliest, page.FindAll("input.k-datetimepicker")[0].GetAttribute("value"));
+        Assert.Equal(Expected(x => x <= end), Titles(page));
+    }
+
+    [Fact]
+    public async Task ReadingAnArticleDownloadsItsAttachments()
+    {
+        await SignInAsync("alex@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3);
+        var page = RenderPage<NewsContent>(x => x.Add(p => p.ArticleId, "r-2"));
+
+        page.WaitForAssertion(() => Assert.Contains("Winter Concert Tickets", page.Find("h4.m-4").TextContent));
+        Assert.Equal("Riverside Academy", page.Find(".organisation-tag-name").TextContent);
+        Assert.Contains("By Mrs Green", page.Markup);
+        Assert.Equal("Events", page.Find("span.text-main").TextContent);
+        Assert.Equal(new Uri(Server.ABLE3, "content/news-r-2").ToString(), page.Find("#newsArticleContent").GetAttribute("src"));
+
+        var attachments = page.FindAll("input[type=button]");
+        Assert.Equal(["Concert programme.txt", "Winter concert ticket reques..."], attachments.Select(x => x.GetAttribute("value")));
+        attachments[1].Click();
+        Assert.Contains(Browser.Calls, x => x.Identifier == "jsHelper.downloadFile" && (string?)x.Args[0] == new Uri(Server.ABLE3, "content/concert-tickets.txt").ToString());
+
+        var unknown = RenderPage<NewsContent>(x => x.Add(p => p.ArticleId, "no-such-article"));
+        unknown.WaitForAssertion(() => Assert.Contains("An error occurred.", unknown.Markup));
+    }
+
+    [Fact]
+    public async Task WithoutTheNewsFeatureBothPagesAreUnavailable()
+    {
+        await SignInAsync("hana@hillside.example", "Hillside1", "HILLSIDE", ABLEVersion.ABLE3);
+
+        var list = RenderPage<NewsBuilder>();
+        var article = RenderPage<NewsContent>(x => x.Add(p => p.ArticleId, "r-2"));
+
+        list.WaitForAssertion(() => Assert.Contains("Feature unavailable.", list.Markup));
+        article.WaitForAssertion(() => Assert.Contains("Feature unavailable.", article.Markup));
+    }
+}

@@ -1,0 +1,102 @@
+using ABLEWeb.Common.Enums;
+using ABLEWeb.Pages;
+using ABLEWeb.Pages.Stories;
+using ABLEWeb.Shared;
+using Blazored.Modal;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace ABLEWeb.Tests;
+
+/// <summary>
+/// Stories: the list, a story's chapters and reading chapter by chapter, against the stand-in.
+/// </summary>
+public class StoryTests : AppTest
+{
+    /// <summary>Goes to the address as the router would and renders the story page there.</summary>
+    private IRenderedComponent<CascadingBlazoredModal> Read(string url, string storyCode)
+    {
+        Services.GetRequiredService<NavigationManager>().NavigateTo(url);
+        return RenderPage<StoryContent>(p => p.Add(x => x.StoryCode, storyCode));
+    }
+
+    /// <summary>The arguments of the last call to the JS function.</summary>
+    private object?[] LastCall(string identifier)
+    {
+        lock (Browser.Calls)
+        {
+            return Browser.Calls.Last(x => x.Identifier == identifier).Args;
+        }
+    }
+
+    private Task SignInAsSamAsync() => SignInAsync("sam@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4);
+
+    [Fact]
+    public async Task MenuListsStoriesAndAStoryItsChapters()
+    {
+        await SignInAsSamAsync();
+        var menu = Render<NavMenu>();
+        menu.WaitForAssertion(() => Assert.Contains(menu.FindAll("a"), x => x.TextContent.Trim() == "Stories" && x.GetAttribute("href") == "stories"));
+
+        var stories = RenderPage<Stories>();
+        stories.WaitForAssertion(() => Assert.Equal(["Jo's Story", "The Group Chat"], stories.FindAll(".item-card-title").Select(x => x.TextContent)));
+        stories.FindAll(".card.flex-grow-1")[0].Click();
+        stories.WaitForAssertion(() => Assert.EndsWith("/stories/ST1/chapters", Url));
+
+        var chapters = RenderPage<StoryChapters>(p => p.Add(x => x.StoryCode, "ST1"));
+        chapters.WaitForAssertion(() => Assert.Equal(3, chapters.FindAll(".story-card-title").Count));
+        Assert.Equal("Chapter Two: The Request", chapters.FindAll(".story-card-title")[1].TextContent);
+        chapters.FindAll(".story-card-title")[1].Click();
+        chapters.WaitForAssertion(() => Assert.EndsWith("/stories/ST1?c=Chapter%20Two%3A%20The%20Request", Url));
+
+        // The Story item of the home carousel opens the story's chapters too.
+        var home = RenderPage<Dashboard>();
+        home.WaitForAssertion(() => home.FindAll("button.privevio-carousel-button").Single(x => x.TextContent == "Read story").Click());
+        home.WaitForAssertion(() => Assert.EndsWith("/stories/ST1/chapters", Url));
+    }
+
+    [Fact]
+    public async Task ReadsChapterByChapterAndGoesFullScreen()
+    {
+        await SignInAsSamAsync();
+        var menu = Render<NavMenu>();
+        var page = Read("/stories/ST1?c=Chapter%20Two%3A%20The%20Request", "ST1");
+        page.WaitForAssertion(() => Assert.Equal("Chapter Two: The Request", page.Find("h4.m-4").TextContent.Trim()));
+        Assert.Contains("sidebar-collapsed", menu.Find("ul").ClassName);
+        page.WaitForAssertion(() => Assert.EndsWith("/content/st1-chapter-two:-the-request", (string)LastCall("jsHelper.replaceIFrameContent")[1]!));
+
+        page.Find("#next").Click();
+        Assert.Equal("Chapter Three: Telling Someone", page.Find("h4.m-4").TextContent.Trim());
+        Assert.True(page.Find("#next").HasAttribute("disabled"));
+        page.WaitForAssertion(() => Assert.EndsWith("/content/st1-chapter-three:-telling-someone", (string)LastCall("jsHelper.replaceIFrameContent")[1]!));
+        page.Find("#prev").Click();
+        Assert.Equal("Chapter Two: The Request", page.Find("h4.m-4").TextContent.Trim());
+
+        page.Find("#fullScreen").Click();
+        Assert.Equal("storyPageContent", LastCall("jsHelper.showFullScreen")[0]);
+    }
+
+    [Fact]
+    public async Task WithoutAChapterTheFirstShowsAndFullScreenOnlyWhereAllowed()
+    {
+        await SignInAsSamAsync();
+        var page = Read("/stories/ST2", "ST2");
+        page.WaitForAssertion(() => Assert.Equal("Part One: Left Out", page.Find("h4.m-4").TextContent.Trim()));
+        Assert.True(page.Find("#prev").HasAttribute("disabled"));
+        Assert.Empty(page.FindAll("#fullScreen"));
+    }
+
+    [Fact]
+    public async Task ARoleWithoutStoriesHasNoMenuItemAndCannotReadOne()
+    {
+        await SignInAsync("eli@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4);
+        var menu = Render<NavMenu>();
+        // The ABLE4 items come together, once the features and stories have been asked for.
+        menu.WaitForAssertion(() => Assert.Contains(menu.FindAll("a"), x => x.TextContent.Trim() == "Latest News"));
+        Assert.DoesNotContain(menu.FindAll("a"), x => x.TextContent.Trim() == "Stories");
+
+        var page = Read("/stories/ST1?c=Chapter%20Two%3A%20The%20Request", "ST1");
+        page.WaitForAssertion(() => Assert.Equal("An error occurred.", page.Find(".validation-message").TextContent));
+        Assert.Empty(page.FindAll("iframe"));
+    }
+}
