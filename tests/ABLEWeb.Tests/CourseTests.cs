@@ -101,7 +101,7 @@ public class CourseTests : AppTest
         page.WaitForAssertion(() => Assert.EndsWith("/quickquizzes?group=online-safety", Url));
 
         page = Open<CourseGroupSelection>("/selectcoursegroup?action=Bogus");
-        Assert.Contains("An error occurred.", page.Find(".validation-message").TextContent);
+        page.WaitForAssertion(() => Assert.Contains("An error occurred.", page.Find(".validation-message").TextContent));
     }
 
     [Fact]
@@ -130,7 +130,7 @@ public class CourseTests : AppTest
         Assert.Equal("Passwords", page.Find("h4.m-4").TextContent);
         Assert.True(page.Find("#next").HasAttribute("disabled"));
         Assert.Contains("to view the next page", page.Find("#markAsDone-tooltip").GetAttribute("title"));
-        Assert.Contains(Browser.Calls, x => x.Identifier == "jsHelper.replaceIFrameContent" && x.Args[1]!.ToString()!.EndsWith("/content/os101-passwords"));
+        page.WaitForAssertion(() => Assert.Contains(Browser.Calls, x => x.Identifier == "jsHelper.replaceIFrameContent" && x.Args[1]!.ToString()!.EndsWith("/content/os101-passwords")));
 
         await page.Find(".mark-as-done-btn").ClickAsync(new());
         page.WaitForAssertion(() => Assert.False(page.Find("#next").HasAttribute("disabled")));

@@ -22,13 +22,7 @@ public class DirectoryTests : AppTest
     private static string[] Titles(IRenderedComponent<CascadingBlazoredModal> page, string selector) =>
         page.FindAll(selector).Select(x => x.TextContent.Trim()).ToArray();
 
-    private object?[] LastCall(string identifier)
-    {
-        lock (Browser.Calls)
-        {
-            return Browser.Calls.Last(x => x.Identifier == identifier).Args;
-        }
-    }
+    private object?[] LastCall(string identifier) => Browser.Calls.Last(x => x.Identifier == identifier).Args;
 
     [Fact]
     public async Task Able3SafeguardingDirectoryFiltersAndOpensAnItem()

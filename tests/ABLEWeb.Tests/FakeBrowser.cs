@@ -11,7 +11,21 @@ public sealed class FakeBrowser : IJSRuntime
 {
     public Dictionary<string, string> SessionStorage { get; } = new();
     public Dictionary<string, string> LocalStorage { get; } = new();
-    public List<(string Identifier, object?[] Args)> Calls { get; } = new();
+    private readonly List<(string Identifier, object?[] Args)> calls = new();
+
+    /// <summary>
+    /// The JS calls so far, copied: the app's background work may add more while a test reads them.
+    /// </summary>
+    public (string Identifier, object?[] Args)[] Calls
+    {
+        get
+        {
+            lock (calls)
+            {
+                return calls.ToArray();
+            }
+        }
+    }
 
     public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) =>
         InvokeAsync<TValue>(identifier, CancellationToken.None, args);
@@ -19,9 +33,9 @@ public sealed class FakeBrowser : IJSRuntime
     public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
     {
         args ??= Array.Empty<object?>();
-        lock (Calls)
+        lock (calls)
         {
-            Calls.Add((identifier, args));
+            calls.Add((identifier, args));
         }
 
         string[] parts = identifier.Split('.');
@@ -63,13 +77,7 @@ public sealed class FakeBrowser : IJSRuntime
         }
     }
 
-    public bool Called(string identifier)
-    {
-        lock (Calls)
-        {
-            return Calls.Any(x => x.Identifier == identifier);
-        }
-    }
+    public bool Called(string identifier) => Calls.Any(x => x.Identifier == identifier);
 
     private static object? Clear(Dictionary<string, string> store)
     {

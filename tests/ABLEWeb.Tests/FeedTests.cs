@@ -36,16 +36,16 @@ public class FeedTests : AppTest
         Assert.Equal(["Is that app safe? A quick checklist", "Video: setting up two-step verification", "Spotting fake news"],
             page.FindAll(".online-safety-news-card-title-container").Select(x => x.TextContent));
         Assert.Equal(["Read Now", "Watch Now", "Read Now"], page.FindAll(".card-footer span").Select(x => x.TextContent.Trim()));
-        Assert.True(Browser.Called("jsHelper.fitText"));
+        page.WaitForAssertion(() => Assert.True(Browser.Called("jsHelper.fitText")));
 
-        page.FindAll("a.text-main")[0].Click();
+        await page.FindAll("a.text-main")[0].ClickAsync(new());
         Assert.Matches(@"/external/[\w-]+\?t=Is%20that%20app%20safe", Url);
         string urlBase64 = new Uri(Url).AbsolutePath.Split('/').Last();
         var external = Open<External>(Url, p => p.Add(x => x.UrlBase64, urlBase64));
         external.WaitForAssertion(() => Assert.EndsWith("/content/rss-apps", external.Find("object").GetAttribute("data")));
         Assert.Equal("Is that app safe? A quick checklist", external.Find("h4").TextContent);
 
-        page.FindAll("a.text-main")[1].Click();
+        await page.FindAll("a.text-main")[1].ClickAsync(new());
         Assert.EndsWith("/video/YouTube/twoStepDemo1?t=Video%3A+setting+up+two-step+verification", Url);
         var video = Open<Video>(Url, p => p.Add(x => x.Platform, "YouTube").Add(x => x.VideoId, "twoStepDemo1"));
         video.WaitForAssertion(() => Assert.Equal("https://www.youtube.com/embed/twoStepDemo1?rel=0", video.Find("iframe").GetAttribute("src")));
@@ -58,7 +58,8 @@ public class FeedTests : AppTest
         // A role without a feed: no menu item, and the page says so.
         await SignInAsync("eli@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4);
         var menu = Render<NavMenu>();
-        menu.WaitForAssertion(() => Assert.Contains(menu.FindAll("a"), x => x.TextContent.Trim() == "Home"));
+        // The ABLE4 items come together, once the features have been asked for.
+        menu.WaitForAssertion(() => Assert.Contains(menu.FindAll("a"), x => x.TextContent.Trim() == "Latest News"));
         Assert.DoesNotContain(menu.FindAll("a"), x => x.TextContent.Contains("Online Safety News"));
         var news = RenderPage<OnlineSafetyNews>();
         news.WaitForAssertion(() => Assert.Equal("Feature unavailable.", news.Find(".validation-message").TextContent));

@@ -35,9 +35,10 @@ public class NewsTests : AppTest
         }
     }
 
-    private static void PickDateMode(IRenderedComponent<CascadingBlazoredModal> page, string mode) => page.Find($"input[value={mode}]").Change(mode);
+    private static Task PickDateModeAsync(IRenderedComponent<CascadingBlazoredModal> page, string mode) => page.Find($"input[value={mode}]").ChangeAsync(new() { Value = mode });
 
-    private static string PickerText(DateTime date) => date.ToString("yyyy-MM-ddTHH:mm", CultureInfo.InvariantCulture);
+    private static Task PickDateAsync(IRenderedComponent<CascadingBlazoredModal> page, int index, DateTime date) =>
+        page.FindAll("input.k-datetimepicker")[index].ChangeAsync(new() { Value = date.ToString("yyyy-MM-ddTHH:mm", CultureInfo.InvariantCulture) });
 
     [Fact]
     public async Task GridViewNarrowsByCategoryAndThisMonthAndOpensAnArticle()
@@ -45,13 +46,13 @@ public class NewsTests : AppTest
         var page = await OpenLatestNewsAsync();
         DateTime now = DateTime.Now;
         Assert.Equal(Expected(_ => true), Titles(page));
-        page.FindAll(".card.interactive").Single(x => x.TextContent.Contains("Winter Concert Tickets")).Click();
+        await page.FindAll(".card.interactive").Single(x => x.TextContent.Contains("Winter Concert Tickets")).ClickAsync(new());
         Assert.EndsWith("/latestnews/r-2", Url);
 
-        page.Find("select").Change("Sport");
+        await page.Find("select").ChangeAsync(new() { Value = "Sport" });
         Assert.Equal(Expected(_ => true, "Sport"), Titles(page));
 
-        PickDateMode(page, "ThisMonth");
+        await PickDateModeAsync(page, "ThisMonth");
         Assert.Equal(Expected(x => x.Month == now.Month && x.Year == now.Year, "Sport"), Titles(page));
     }
 
@@ -59,18 +60,18 @@ public class NewsTests : AppTest
     public async Task TableViewSortsSearchesAndViewOpensTheArticle()
     {
         var page = await OpenLatestNewsAsync();
-        page.FindAll("button").Single(x => x.TextContent.Contains("Table View")).Click();
+        await page.FindAll("button").Single(x => x.TextContent.Contains("Table View")).ClickAsync(new());
 
         Assert.Equal(["Title", "Categories", "Author", "Date", "Actions"], page.FindAll("th").Select(x => x.FirstChild!.TextContent.Trim()));
-        page.FindAll("button.k-grid-sort").Single(x => x.TextContent == "Date").Click();
+        await page.FindAll("button.k-grid-sort").Single(x => x.TextContent == "Date").ClickAsync(new());
         Assert.Equal("Last Year's Prize Giving", page.Find("tbody td").TextContent);
-        page.FindAll("button.k-grid-sort").Single(x => x.TextContent.StartsWith("Date")).Click();
+        await page.FindAll("button.k-grid-sort").Single(x => x.TextContent.StartsWith("Date")).ClickAsync(new());
         Assert.Equal("Sports Day Results", page.Find("tbody td").TextContent);
 
-        page.Find("input.k-searchbox").Input("concert");
+        await page.Find("input.k-searchbox").InputAsync(new() { Value = "concert" });
         Assert.Equal("Winter Concert Tickets", page.Find("tbody td").TextContent);
         Assert.Single(page.FindAll("tbody tr"));
-        page.Find("tbody button").Click();
+        await page.Find("tbody button").ClickAsync(new());
         Assert.EndsWith("/latestnews/r-2", Url);
     }
 
@@ -81,27 +82,27 @@ public class NewsTests : AppTest
         DateTime today = DateTime.Today;
         DateTime weekStart = today.AddDays(-((7 + (int)today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek) % 7));
 
-        PickDateMode(page, "ThisWeek");
+        await PickDateModeAsync(page, "ThisWeek");
         Assert.Equal(Expected(x => x.Date >= weekStart), Titles(page));
-        PickDateMode(page, "ThisMonth");
+        await PickDateModeAsync(page, "ThisMonth");
         Assert.Equal(Expected(x => x.Month == today.Month && x.Year == today.Year), Titles(page));
-        PickDateMode(page, "ThisYear");
+        await PickDateModeAsync(page, "ThisYear");
         Assert.Equal(Expected(x => x.Year == today.Year), Titles(page));
-        PickDateMode(page, "All");
+        await PickDateModeAsync(page, "All");
         Assert.Equal(Expected(_ => true), Titles(page));
 
         // Custom starts on the whole range; an end before the start resets the start, and vice versa.
-        PickDateMode(page, "Custom");
+        await PickDateModeAsync(page, "Custom");
         Assert.Equal(Expected(_ => true), Titles(page));
         string earliest = page.FindAll("input.k-datetimepicker")[0].GetAttribute("value")!;
         string latest = page.FindAll("input.k-datetimepicker")[1].GetAttribute("value")!;
         DateTime end = DateTime.Now.AddDays(-10), start = DateTime.Now.AddDays(-5);
-        page.FindAll("input.k-datetimepicker")[1].Change(PickerText(end));
+        await PickDateAsync(page, 1, end);
         Assert.Equal(Expected(x => x <= end), Titles(page));
-        page.FindAll("input.k-datetimepicker")[0].Change(PickerText(start));
+        await PickDateAsync(page, 0, start);
         Assert.Equal(latest, page.FindAll("input.k-datetimepicker")[1].GetAttribute("value"));
         Assert.Equal(Expected(x => x >= start), Titles(page));
-        page.FindAll("input.k-datetimepicker")[1].Change(PickerText(end));
+        await PickDateAsync(page, 1, end);
         Assert.Equal(earliest, page.FindAll("input.k-datetimepicker")[0].GetAttribute("value"));
         Assert.Equal(Expected(x => x <= end), Titles(page));
     }
@@ -120,7 +121,7 @@ public class NewsTests : AppTest
 
         var attachments = page.FindAll("input[type=button]");
         Assert.Equal(["Concert programme.txt", "Winter concert ticket reques..."], attachments.Select(x => x.GetAttribute("value")));
-        attachments[1].Click();
+        await attachments[1].ClickAsync(new());
         Assert.Contains(Browser.Calls, x => x.Identifier == "jsHelper.downloadFile" && (string?)x.Args[0] == new Uri(Server.ABLE3, "content/concert-tickets.txt").ToString());
 
         var unknown = RenderPage<NewsContent>(x => x.Add(p => p.ArticleId, "no-such-article"));

@@ -21,10 +21,10 @@ namespace ABLEWeb.Tests;
 /// </summary>
 public class SessionTests : AppTest
 {
-    private static void PickOrganisation(IRenderedComponent<CascadingBlazoredModal> page, string text)
+    private static async Task PickOrganisationAsync(IRenderedComponent<CascadingBlazoredModal> page, string text)
     {
-        page.WaitForElement(".blazored-typeahead input").Input(text);
-        page.WaitForElement(".blazored-typeahead-results li").MouseDown();
+        await page.WaitForElement(".blazored-typeahead input").InputAsync(new() { Value = text });
+        await page.WaitForElement(".blazored-typeahead-results li").MouseDownAsync(new());
     }
 
     private static void ClickDialogButton(IRenderedComponent<CascadingBlazoredModal> page, string text)
@@ -32,10 +32,10 @@ public class SessionTests : AppTest
         page.WaitForAssertion(() => page.FindAll("[role=dialog] button").Single(x => x.TextContent.Trim() == text).Click());
     }
 
-    private IRenderedComponent<CascadingBlazoredModal> SubmitRegistration(string email)
+    private async Task<IRenderedComponent<CascadingBlazoredModal>> SubmitRegistrationAsync(string email)
     {
         var page = RenderPage<Register>();
-        PickOrganisation(page, "Riverside");
+        await PickOrganisationAsync(page, "Riverside");
         page.Find("#registerUsername").Change("Robin Reader");
         page.Find("#registerEmail").Change(email);
         page.Find("#registerPassword").Change("Riverside2");
@@ -45,9 +45,9 @@ public class SessionTests : AppTest
     }
 
     [Fact]
-    public void RegistersAfterAcceptingTheTermsAndLandsOnAccount()
+    public async Task RegistersAfterAcceptingTheTermsAndLandsOnAccount()
     {
-        var page = SubmitRegistration("robin@riverside.example");
+        var page = await SubmitRegistrationAsync("robin@riverside.example");
         ClickDialogButton(page, "Accept");
 
         page.WaitForAssertion(() => Assert.EndsWith("/account", Url));
@@ -57,9 +57,9 @@ public class SessionTests : AppTest
     }
 
     [Fact]
-    public void DecliningStopsAndATakenEmailShowsTheServersMessage()
+    public async Task DecliningStopsAndATakenEmailShowsTheServersMessage()
     {
-        var page = SubmitRegistration("robin@riverside.example");
+        var page = await SubmitRegistrationAsync("robin@riverside.example");
         ClickDialogButton(page, "Decline");
         page.WaitForAssertion(() => Assert.Empty(page.FindAll("[role=dialog]")));
         Assert.Null(Server.Data.Apis["ABLE3"].UserByEmail("robin@riverside.example"));
@@ -73,14 +73,14 @@ public class SessionTests : AppTest
     }
 
     [Fact]
-    public void ResetRequestRefusesABadEmailAndConfirmsAKnownOne()
+    public async Task ResetRequestRefusesABadEmailAndConfirmsAKnownOne()
     {
         var page = RenderPage<ResetPassword>();
-        PickOrganisation(page, "Riverside");
-        page.Find("form").Submit();
+        await PickOrganisationAsync(page, "Riverside");
+        await page.Find("form").SubmitAsync();
         Assert.Contains("The Email field is required.", page.Markup);
-        page.Find("#beginPasswordReset").Change("alex-at-riverside");
-        page.Find("form").Submit();
+        await page.Find("#beginPasswordReset").ChangeAsync(new() { Value = "alex-at-riverside" });
+        await page.Find("form").SubmitAsync();
         Assert.Contains("The Email field is not a valid e-mail address.", page.Markup);
         Assert.Empty(Server.Data.Apis["ABLE3"].List("passwordResetRequests"));
 
@@ -134,7 +134,7 @@ public class SessionTests : AppTest
         page.WaitForElement(".blazored-typeahead input").Input("school");
         page.WaitForAssertion(() => Assert.Equal(new[] { "Hillside School", "Northshire Schools Trust" }, page.FindAll(".blazored-typeahead-results li").Select(x => x.TextContent)));
         page.FindAll(".blazored-typeahead-results li")[1].MouseDown();
-        Assert.Equal("NORTHSHIRE", Browser.LocalStorage["selectedDomain"]);
+        page.WaitForAssertion(() => Assert.Equal("NORTHSHIRE", Browser.LocalStorage.GetValueOrDefault("selectedDomain")));
 
         var nextVisit = RenderPage<Login>();
         nextVisit.WaitForAssertion(() => Assert.Equal("Northshire Schools Trust", nextVisit.Find(".blazored-typeahead div[tabindex]").TextContent));

@@ -53,7 +53,7 @@ public class ShellTests : AppTest
         var menu = Render<NavMenu>();
 
         menu.WaitForAssertion(() => Assert.Equal(items.Split('|'), MenuItems(menu)));
-        Assert.StartsWith("Hi, " + email.Split('@')[0], menu.Find(".sidebarUserText span").TextContent, StringComparison.OrdinalIgnoreCase);
+        menu.WaitForAssertion(() => Assert.StartsWith("Hi, " + email.Split('@')[0], menu.Find(".sidebarUserText span").TextContent, StringComparison.OrdinalIgnoreCase));
         if (items.Contains("Teach Hub"))
         {
             var teachHub = menu.FindAll("a").Single(x => x.TextContent.Contains("Teach Hub"));
@@ -79,7 +79,7 @@ public class ShellTests : AppTest
         menu.WaitForAssertion(() => Assert.Contains("sidebar-collapsed", menu.Find("#accordionSidebar").ClassName));
         await menu.InvokeAsync(() => navigation.NavigateTo("home"));
         menu.WaitForAssertion(() => Assert.DoesNotContain("sidebar-collapsed", menu.Find("#accordionSidebar").ClassName));
-        menu.Find("#sidebarToggleTop a").Click();
+        await menu.Find("#sidebarToggleTop a").ClickAsync(new());
         Assert.Contains("sidebar-collapsed", menu.Find("#accordionSidebar").ClassName);
     }
 
@@ -137,11 +137,11 @@ public class ShellTests : AppTest
         var page = RenderTemplate(_ => { });
 
         page.WaitForAssertion(() => Assert.Equal("2", page.Find(".bell-icon .badge").TextContent));
-        page.Find(".bell-icon button").Click();
-        page.FindAll(".dropdown-item").Single(x => x.TextContent.Contains("Science Museum Trip")).Click();
+        await page.Find(".bell-icon button").ClickAsync(new());
+        await page.FindAll(".dropdown-item").Single(x => x.TextContent.Contains("Science Museum Trip")).ClickAsync(new());
 
         page.WaitForAssertion(() => Assert.EndsWith("/latestnews/n4-1", Url));
-        Assert.Equal("1", page.Find(".bell-icon .badge").TextContent);
+        page.WaitForAssertion(() => Assert.Equal("1", page.Find(".bell-icon .badge").TextContent));
         var again = RenderTemplate(_ => { });
         again.WaitForAssertion(() => Assert.Equal("1", again.Find(".bell-icon .badge").TextContent));
     }

@@ -21,13 +21,7 @@ public class StoryTests : AppTest
     }
 
     /// <summary>The arguments of the last call to the JS function.</summary>
-    private object?[] LastCall(string identifier)
-    {
-        lock (Browser.Calls)
-        {
-            return Browser.Calls.Last(x => x.Identifier == identifier).Args;
-        }
-    }
+    private object?[] LastCall(string identifier) => Browser.Calls.Last(x => x.Identifier == identifier).Args;
 
     private Task SignInAsSamAsync() => SignInAsync("sam@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4);
 
@@ -62,17 +56,17 @@ public class StoryTests : AppTest
         var menu = Render<NavMenu>();
         var page = Read("/stories/ST1?c=Chapter%20Two%3A%20The%20Request", "ST1");
         page.WaitForAssertion(() => Assert.Equal("Chapter Two: The Request", page.Find("h4.m-4").TextContent.Trim()));
-        Assert.Contains("sidebar-collapsed", menu.Find("ul").ClassName);
+        menu.WaitForAssertion(() => Assert.Contains("sidebar-collapsed", menu.Find("ul").ClassName));
         page.WaitForAssertion(() => Assert.EndsWith("/content/st1-chapter-two:-the-request", (string)LastCall("jsHelper.replaceIFrameContent")[1]!));
 
-        page.Find("#next").Click();
+        await page.Find("#next").ClickAsync(new());
         Assert.Equal("Chapter Three: Telling Someone", page.Find("h4.m-4").TextContent.Trim());
         Assert.True(page.Find("#next").HasAttribute("disabled"));
         page.WaitForAssertion(() => Assert.EndsWith("/content/st1-chapter-three:-telling-someone", (string)LastCall("jsHelper.replaceIFrameContent")[1]!));
-        page.Find("#prev").Click();
+        await page.Find("#prev").ClickAsync(new());
         Assert.Equal("Chapter Two: The Request", page.Find("h4.m-4").TextContent.Trim());
 
-        page.Find("#fullScreen").Click();
+        await page.Find("#fullScreen").ClickAsync(new());
         Assert.Equal("storyPageContent", LastCall("jsHelper.showFullScreen")[0]);
     }
 

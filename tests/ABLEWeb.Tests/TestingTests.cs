@@ -27,7 +27,7 @@ public class TestingTests : AppTest
         var page = RenderPage<QuickQuizzes>();
 
         page.WaitForAssertion(() => Assert.Equal(new[] { "Safe and Sound Online", "Searching the Web" }, page.FindAll(".quiz-card-title").Select(x => x.TextContent)));
-        Assert.Contains("Quick quiz", page.Find(".privevio-carousel-container").TextContent);
+        page.WaitForAssertion(() => Assert.Contains("Quick quiz", page.Find(".privevio-carousel-container").TextContent));
         await page.FindAll(".quiz-card-title")[1].ParentElement!.ParentElement!.ClickAsync(new());
         Assert.EndsWith("/quickquizzes/R-SKILL1/M1", Url);
     }
@@ -57,7 +57,7 @@ public class TestingTests : AppTest
             Assert.Equal((string)entry["explanation"]!, page.Find(".quiz-answer-text").TextContent);
             string gif = (bool)entry["answer"]! ? "correct_answer" : "wrong_answer";
             Assert.Contains(gif, page.Find(".quiz-gif-sizing").GetAttribute("src"));
-            page.Find("#next").Click();
+            page.Find("#next").Click(); // the last one waits on the modal it opens
         }
 
         Assert.Equal(4, asked.Distinct().Count());
@@ -77,7 +77,7 @@ public class TestingTests : AppTest
         page.Find(".course-card-title").Click();
         page.WaitForAssertion(() => Assert.Contains("Digital Test Locked", Dialog(page)));
         await page.Find(".blazored-modal-close").ClickAsync(new());
-        Assert.Empty(page.FindAll("[role=dialog]"));
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll("[role=dialog]")));
         page.Find(".privevio-carousel-button").Click();
         page.WaitForAssertion(() => Assert.Contains("Digital Test Locked", Dialog(page)));
 
