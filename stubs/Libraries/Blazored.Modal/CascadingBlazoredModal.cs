@@ -50,7 +50,7 @@ public class CascadingBlazoredModal : ComponentBase, IDisposable
             builder.OpenElement(1, "div");
             builder.SetKey(modal);
             builder.AddAttribute(2, "class", "blazored-modal-container");
-            builder.AddAttribute(3, "style", "position: fixed; inset: 0; z-index: 1000; display: flex; align-items: center; justify-content: center;");
+            builder.AddAttribute(3, "style", "position: fixed; inset: 0; z-index: 1000; display: flex; align-items: flex-start; justify-content: center; padding-top: 10vh;");
 
             builder.OpenElement(4, "div");
             builder.AddAttribute(5, "class", $"blazored-modal-overlay {OverlayCustomClass}");
