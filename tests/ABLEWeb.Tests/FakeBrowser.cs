@@ -5,9 +5,10 @@ namespace ABLEWeb.Tests;
 
 /// <summary>
 /// The browser side of the tests: sessionStorage and localStorage kept in dictionaries, every
-/// other JS call recorded and answered with the default value.
+/// other JS call recorded and answered with the default value. A module import answers this same
+/// recorder, so the module's calls are recorded too.
 /// </summary>
-public sealed class FakeBrowser : IJSRuntime
+public sealed class FakeBrowser : IJSRuntime, IJSObjectReference
 {
     public Dictionary<string, string> SessionStorage { get; } = new();
     public Dictionary<string, string> LocalStorage { get; } = new();
@@ -45,6 +46,11 @@ public sealed class FakeBrowser : IJSRuntime
             "localStorage" => LocalStorage,
             _ => null,
         };
+        if (identifier == "import")
+        {
+            return ValueTask.FromResult((TValue)(object)this);
+        }
+
         if (store is null || parts.Length < 2)
         {
             return ValueTask.FromResult(default(TValue)!);
@@ -76,6 +82,8 @@ public sealed class FakeBrowser : IJSRuntime
             return SessionStorage.TryGetValue(key, out string? json) ? JsonSerializer.Deserialize<T>(json, new JsonSerializerOptions(JsonSerializerDefaults.Web)) : default;
         }
     }
+
+    public ValueTask DisposeAsync() => ValueTask.CompletedTask;
 
     public bool Called(string identifier) => Calls.Any(x => x.Identifier == identifier);
 

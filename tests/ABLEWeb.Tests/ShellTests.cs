@@ -8,7 +8,6 @@ using ABLEWeb.Shared;
 using ABLEWeb.Shared.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.JSInterop;
 
 namespace ABLEWeb.Tests;
 
@@ -86,8 +85,6 @@ public class ShellTests : AppTest
     [Fact]
     public async Task LayoutAppliesTheOrganisationsStylesheetAndFont()
     {
-        // Modules come back as references whose calls the browser records.
-        Services.AddSingleton<IJSRuntime>(new ModuleBrowser(Browser));
         lock (Server.Data.Apis["ABLE3"].Sync)
         {
             Server.Data.Apis["ABLE3"].Organisation("RIVERSIDE")!["font"] = JsonNode.Parse("""{"faces": [{"familyName": "Lexend", "fileUrl": "~/fonts/lexend.woff2", "style": "Italic", "weight": 700}]}""");
@@ -144,21 +141,5 @@ public class ShellTests : AppTest
         page.WaitForAssertion(() => Assert.Equal("1", page.Find(".bell-icon .badge").TextContent));
         var again = RenderTemplate(_ => { });
         again.WaitForAssertion(() => Assert.Equal("1", again.Find(".bell-icon .badge").TextContent));
-    }
-
-    /// <summary>
-    /// The browser with JS modules: an import answers a reference to this same recorder.
-    /// </summary>
-    private sealed class ModuleBrowser(FakeBrowser browser) : IJSRuntime, IJSObjectReference
-    {
-        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
-
-        public async ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
-        {
-            TValue value = await browser.InvokeAsync<TValue>(identifier, cancellationToken, args);
-            return identifier == "import" ? (TValue)(object)this : value;
-        }
-
-        public ValueTask DisposeAsync() => ValueTask.CompletedTask;
     }
 }
