@@ -383,8 +383,8 @@ public class CourseContent : ComponentBase
 
         if (this.Module != null)
         {
-            this.HasQuiz = this.Module.HasTestAvailable(CourseTestType.Confidence);
-            this.HasTest = this.Module.HasTestAvailable(CourseTestType.Digital);
+            this.HasQuiz = this.Module.HasTestAvailable(CourseTestType.Confidence, this.Role);
+            this.HasTest = this.Module.HasTestAvailable(CourseTestType.Digital, this.Role);
         }
 
         // CurrentPageIndex is still 0 at this point, so a non-null CurrentPage means the role has

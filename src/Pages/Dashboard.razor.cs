@@ -304,9 +304,9 @@ namespace ABLEWeb.Pages
         private async Task PullLatestTestResultsAsync()
         {
             // A null response leaves LatestTestResults null, and the render then shows
-            // NoTestResults. Otherwise at most four results are kept, in the order the service
-            // returns them.
-            LatestTestResults = (await CourseService.GetDigitalTestResultsAsync(Profile.OrganisationCode, Profile.Role.Name))?.Take(4);
+            // NoTestResults. Otherwise the four most recently submitted results are kept, newest
+            // first.
+            LatestTestResults = (await CourseService.GetDigitalTestResultsAsync(Profile.OrganisationCode, Profile.Role.Name))?.OrderByDescending(x => x.SubmitTime).Take(4);
         }
 
         private async Task PullCarouselAsync()

@@ -40,13 +40,11 @@ public partial class ABLE3NavMenuItems : FeatureNavMenuItems
 
             HasLatestNews = features.Contains(ABLE3Feature.News);
 
-            // Without this key the flags and title keep their earlier values, so a profile change
-            // that removes access leaves the old link visible.
+            HasSafeguardingDirectory = features.Contains(ABLE3Feature.SafeguardingDirectory) && 
+                                       ViewableDirectoriesTypes.ContainsKey("Safeguarding");
+
             if (ViewableDirectoriesTypes.ContainsKey("Safeguarding"))
             {
-                HasSafeguardingDirectory = features.Contains(ABLE3Feature.SafeguardingDirectory) && 
-                                           ViewableDirectoriesTypes.ContainsKey("Safeguarding");
-                
                 // The dictionary value is used as the menu title, so the label comes from the
                 // organisation's directory name.
                 SafeguardingTitle = ViewableDirectoriesTypes["Safeguarding"];

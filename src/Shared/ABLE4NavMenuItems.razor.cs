@@ -111,9 +111,9 @@ public class ABLE4NavMenuItems : FeatureNavMenuItems
 
         // Directory keys are matched by these exact names; a role without a key simply leaves that
         // entry hidden.
-        if (ViewableDirectoriesTypes.ContainsKey("Safeguarding"))
+        HasSafeguardingDirectory = ViewableDirectoriesTypes.ContainsKey("Safeguarding");
+        if (HasSafeguardingDirectory)
         {
-            HasSafeguardingDirectory = true;
             SafeguardingTitle = ViewableDirectoriesTypes["Safeguarding"];
         }
 

@@ -334,11 +334,10 @@ namespace ABLEWeb.Shared
                 OrganisationLogoUri = string.IsNullOrWhiteSpace(getUserParentOrganisation.Result.WebAppImageUrl) ? GetOrganisationLogoFallbackUri() : getUserParentOrganisation.Result.WebAppImageUrl;
 
                 OrganisationTeachHubUri = string.Empty;
-                var orgHasTeachHub = !string.IsNullOrWhiteSpace(getUserParentOrganisation.Result.TeachHubUrl);
+                // Without a profile there is no role to check, so no Teach Hub is offered.
+                var orgHasTeachHub = userProfile != null && !string.IsNullOrWhiteSpace(getUserParentOrganisation.Result.TeachHubUrl);
                 if (orgHasTeachHub) // First check the parent organisation has a set TeachHub url.
                 {
-                    // userProfile is dereferenced here; it is not null in this branch only when a
-                    // profile exists, because otherwise the lookup would have thrown already.
                     orgHasTeachHub = await FeatureService.HasTeachHubAsync(CurrentABLEVersion.Value, getUserOrganisation.Result.Code, userProfile.Role.Id);
                 }
                 if (orgHasTeachHub)
@@ -362,13 +361,9 @@ namespace ABLEWeb.Shared
                 // If UserRole is null, this throws and lands in the catch, leaving every
                 // availability flag false.
                 CoursesAvailable = getCourses.Any(x => x.HasContentAvailable(UserRole.Name));
-                // Tests and quizzes are checked only when some course has content; otherwise their
-                // flags keep any earlier value.
-                if (CoursesAvailable)
-                {
-                    DigitalTestsAvailable = getCourses.Any(x => x.HasTestsAvailable(CourseTestType.Digital, UserRole.Name));
-                    QuickQuizzesAvailable = getCourses.Any(x => x.HasTestsAvailable(CourseTestType.Confidence, UserRole.Name));
-                }
+                // Tests and quizzes are checked only when some course has content.
+                DigitalTestsAvailable = CoursesAvailable && getCourses.Any(x => x.HasTestsAvailable(CourseTestType.Digital, UserRole.Name));
+                QuickQuizzesAvailable = CoursesAvailable && getCourses.Any(x => x.HasTestsAvailable(CourseTestType.Confidence, UserRole.Name));
             }
             catch
             {

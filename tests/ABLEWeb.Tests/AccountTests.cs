@@ -72,9 +72,9 @@ public class AccountTests : AppTest
 
         page.Find("#add-role-container input").Change("4321");
         page.Find("#add-role-container form").Submit();
-        // The page may ask at once to select the new role, over the "Role added." message.
-        page.WaitForAssertion(() => Assert.Contains(page.FindAll("[role=dialog]"), x => x.TextContent.Contains("Role added.")));
         page.WaitForAssertion(() => Assert.Contains(Cards(page), x => x.Contains("Elmfield Primary") && x.Contains("Student") && x.Contains("Select")));
+        // The forced prompt opens once a visit: "Role added." is the only box left open.
+        page.WaitForAssertion(() => Assert.Contains("Role added.", Assert.Single(page.FindAll("[role=dialog]")).TextContent));
         Assert.Single(Server.Data.Apis["ABLE4"].UserByEmail("sam@northshire.example")!["organisations"]!.AsArray());
     }
 

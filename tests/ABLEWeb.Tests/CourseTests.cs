@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using ABLEWeb.Common.Enums;
 using ABLEWeb.Models;
 using ABLEWeb.Pages;
@@ -32,6 +33,15 @@ public class CourseTests : AppTest
     public async Task DashboardShowsCarouselRecentCoursesAndResults()
     {
         await SignInSamAsync();
+        // Three newer attempts beside Sam's two (67 five days ago, 33 six days ago).
+        foreach (var (score, days) in new[] { (10, 3), (20, 2), (30, 1) })
+        {
+            Server.Data.Apis["ABLE4"].Array("results").Add(new JsonObject
+            {
+                ["userId"] = "u4-sam", ["role"] = "Pupil", ["course"] = "OS102", ["module"] = "M1", ["courseName"] = "Social Media Smarts",
+                ["score"] = score, ["isCpd"] = false, ["submitTime"] = DateTime.UtcNow.AddDays(-days).ToString("O"),
+            });
+        }
         var page = RenderPage<Dashboard>();
 
         page.WaitForAssertion(() => Assert.Contains("Recently Viewed Courses", page.Markup));
@@ -40,8 +50,8 @@ public class CourseTests : AppTest
         var card = Assert.Single(page.FindAll(".course-card-title"));
         Assert.Equal("Staying Safe Online", card.TextContent);
         Assert.Contains("width: 33%", page.Find(".progress-bar").GetAttribute("style"));
-        Assert.Contains("Healthy Minds", page.Find(".card-title.text-main").TextContent);
-        Assert.Contains("67%", page.Markup);
+        // The four newest results, newest first.
+        Assert.Equal(new[] { "30%", "20%", "10%", "67%" }, page.FindAll(".card-title.text-main").Select(x => x.NextElementSibling!.TextContent.Split(' ')[^1]));
 
         // A user without progress or results sees the latest courses and the no-results notice.
         await SignInAsync("alex@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3);
@@ -108,10 +118,15 @@ public class CourseTests : AppTest
     public async Task MyCoursesShowsTheGroupsCoursesWithCompletion()
     {
         await SignInSamAsync();
-        var page = Open<MyCourses>("/mycourses?group=online-safety");
-
+        var page = Open<MyCourses>("/mycourses");
         page.WaitForAssertion(() => Assert.Contains("All Courses", page.Markup));
-        Assert.Contains("Online Safety", page.Find("nav h4").TextContent);
+        Assert.Contains("My Courses", page.Find("nav h4").TextContent);
+
+        // The carousel's button changes only the group: the page shows that group.
+        await page.FindAll(".privevio-carousel-button").First(x => x.TextContent.Contains("See courses")).ClickAsync(new());
+        Assert.EndsWith("/mycourses?group=online-safety", Url);
+        page.WaitForAssertion(() => Assert.Contains("Online Safety", page.Find("nav h4").TextContent));
+        page.WaitForAssertion(() => Assert.Contains("All Courses", page.Markup));
         Assert.Contains("See courses", page.Find(".privevio-carousel").TextContent);
         Assert.Equal(new[] { "Staying Safe Online", "Staying Safe Online", "Social Media Smarts" }, page.FindAll(".course-card-title").Select(x => x.TextContent));
         Assert.All(page.FindAll(".progress-bar"), x => Assert.Contains("width: 33%", x.GetAttribute("style")));
@@ -160,13 +175,21 @@ public class CourseTests : AppTest
         var page = RenderPage<CourseContent>(p => p.Add(x => x.CourseCode, "R-SAFE1").Add(x => x.ModuleCode, "M1"));
         page.WaitForAssertion(() => Assert.Contains("An error occurred.", page.Find(".validation-message").TextContent));
 
-        // A teacher sees the teacher's pages; a free course has no Mark as Done and no lock.
-        await SignInAsync("tessa@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4);
+        // A teacher sees the teacher's pages and, at the end, the teacher's quiz but not the pupils' test.
+        await SignInAsync("taylor@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3);
         var organisations = Services.GetRequiredService<IOrganisationService>();
         var teacher = (await Services.GetRequiredService<IAuthService>().GetClaimAsync(x => x.Organisations)).First(x => x.Role.Name == "Teacher");
         await organisations.SetCurrentOrganisationAndRoleAsync(new OrganisationManagementDto(teacher));
-        page = RenderPage<CourseContent>(p => p.Add(x => x.CourseCode, "OS101").Add(x => x.ModuleCode, "M1"));
-        page.WaitForAssertion(() => Assert.Equal(new[] { "Introduction", "Supporting Pupils" }, page.FindAll(".course-label").Select(x => x.TextContent)));
+        page = RenderPage<CourseContent>(p => p.Add(x => x.CourseCode, "R-SAFE1").Add(x => x.ModuleCode, "M1"));
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Welcome", "Asking for Help" }, page.FindAll(".course-label").Select(x => x.TextContent)));
+        await page.Find(".mark-as-done-btn").ClickAsync(new());
+        await page.WaitForElement("#next:not([disabled])").ClickAsync(new());
+        await page.Find(".mark-as-done-btn").ClickAsync(new());
+        page.WaitForAssertion(() => Assert.Equal("Finish", page.Find("#next:not([disabled])").TextContent));
+        page.Find("#next").Click();
+        Assert.Equal(new[] { "Take a Quick Quiz" }, page.WaitForElement("[role=dialog]").QuerySelectorAll("#multi-button-modal-buttons button").Select(x => x.TextContent));
+
+        // A free course has no Mark as Done and no lock.
 
         await SignInSamAsync();
         page = RenderPage<CourseContent>(p => p.Add(x => x.CourseCode, "OS102").Add(x => x.ModuleCode, "M1"));

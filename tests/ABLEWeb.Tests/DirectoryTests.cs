@@ -50,6 +50,11 @@ public class DirectoryTests : AppTest
         Assert.Equal(true, LastCall("jsHelper.navigateToAbsoluteUrl")[1]);
         await page.FindAll(".directory-modal-contact-info").Single(x => x.TextContent.Trim() == "Safeguarding policy").ClickAsync(new());
         Assert.EndsWith("/content/riverside-policies", (string)LastCall("jsHelper.navigateToAbsoluteUrl")[0]!);
+
+        // The same page at another directory type loads that directory.
+        page.FindComponent<DirectoryPage>().Render(x => x.Add(p => p.DirectoryType, "Contact"));
+        page.WaitForAssertion(() => Assert.Contains("Contact Directory", page.Find("h4").TextContent));
+        page.WaitForAssertion(() => Assert.Contains("School Office", Titles(page, ".card.interactive h5")));
     }
 
     [Fact]

@@ -164,13 +164,19 @@ public class SessionRefreshTests : AppTest
     [Fact]
     public async Task AFailedRefreshEndsInTheServersError()
     {
-        await SignInAsync("alex@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3);
+        await SignInAsync("sam@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4);
         AuthTokens tokens = Browser.Session<AuthTokens>("tokens");
         Browser.SessionStorage["tokens"] = JsonSerializer.Serialize(new AuthTokens(tokens.AccessToken, "unknown"), new JsonSerializerOptions(JsonSerializerDefaults.Web));
         await Task.Delay(1500);
 
-        var error = await Assert.ThrowsAsync<HttpResponseException>(() => Services.GetRequiredService<ICourseService>().GetCourseProgressAsync(ABLEVersion.ABLE3));
+        var error = await Assert.ThrowsAsync<HttpResponseException>(() => Services.GetRequiredService<ICourseService>().GetCourseProgressAsync(ABLEVersion.ABLE4));
 
         Assert.Equal("Invalid refresh token.", error.Message);
+
+        // The bell's call fails the same way: it shows no notifications and nothing goes unhandled.
+        var bell = Render<BellIcon>();
+        // Its refused refresh comes back well within two seconds.
+        Assert.NotSame(Renderer.UnhandledException, await Task.WhenAny(Renderer.UnhandledException, Task.Delay(2000)));
+        Assert.Empty(bell.FindAll(".badge"));
     }
 }

@@ -46,6 +46,7 @@ public class ShellTests : AppTest
     [InlineData("eli@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4, null, "Home|My Courses|Quick Quizzes|School Resources|Latest News|Local Authority & National Guidance|Account|Log Out")]
     [InlineData("tessa@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4, "Teacher",
         "Home|My Courses|Quick Quizzes|Digital Tests|Test Results|School Resources|Latest News|Safeguarding Help|Stories|Local Authority & National Guidance|Teach Hub|Account|Log Out")]
+    [InlineData("tessa@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4, null, "Account|Log Out")]
     public async Task MenuFollowsOrganisationAndRole(string email, string password, string parentCode, ABLEVersion version, string? role, string items)
     {
         await SignInAsRoleAsync(email, password, parentCode, version, role);
@@ -64,14 +65,26 @@ public class ShellTests : AppTest
     [Fact]
     public async Task MenuReloadsOnProfileChangeAndCollapsesInContent()
     {
-        await SignInAsRoleAsync("tessa@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4, "Teacher");
+        // After each switch the menu is the one a fresh sign-in with that role shows.
+        await SignInAsRoleAsync("taylor@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3, "Teacher");
         var menu = Render<NavMenu>();
+        menu.WaitForAssertion(() => Assert.Contains("Safeguarding Help", MenuItems(menu)));
+        await menu.InvokeAsync(() => SwitchRoleAsync("Parent"));
+        menu.WaitForAssertion(() => Assert.Equal("Home|My Courses|Resources|Latest News|Account|Log Out".Split('|'), MenuItems(menu)));
+
+        // Tessa also holds Elmfield's Student role here.
+        await DisposeComponentsAsync();
+        Server.Data.Apis["ABLE4"].UserByEmail("tessa@northshire.example")!["organisations"]!.AsArray().Add(new JsonObject { ["organisationCode"] = "NS-ELMFIELD", ["pinCode"] = "4321" });
+        await SignInAsRoleAsync("tessa@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4, "Teacher");
+        menu = Render<NavMenu>();
         menu.WaitForAssertion(() => Assert.Equal("Teacher, Oakwood High School", menu.Find(".sidebarUserText p").TextContent));
         menu.WaitForAssertion(() => Assert.Contains("Stories", MenuItems(menu)));
 
         await menu.InvokeAsync(() => SwitchRoleAsync("Staff"));
         menu.WaitForAssertion(() => Assert.Equal("Staff, Northshire Schools Trust", menu.Find(".sidebarUserText p").TextContent));
-        menu.WaitForAssertion(() => Assert.DoesNotContain("Stories", MenuItems(menu)));
+        menu.WaitForAssertion(() => Assert.Equal("Home|School Resources|Latest News|Safeguarding Help|Local Authority & National Guidance|Teach Hub|Account|Log Out".Split('|'), MenuItems(menu)));
+        await menu.InvokeAsync(() => SwitchRoleAsync("Student"));
+        menu.WaitForAssertion(() => Assert.Equal("Home|My Courses|Quick Quizzes|School Resources|Latest News|Local Authority & National Guidance|Account|Log Out".Split('|'), MenuItems(menu)));
 
         var navigation = Services.GetRequiredService<NavigationManager>();
         await menu.InvokeAsync(() => navigation.NavigateTo("courses/OS101/M1/content"));

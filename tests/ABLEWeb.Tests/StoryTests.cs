@@ -92,5 +92,7 @@ public class StoryTests : AppTest
         var page = Read("/stories/ST1?c=Chapter%20Two%3A%20The%20Request", "ST1");
         page.WaitForAssertion(() => Assert.Equal("An error occurred.", page.Find(".validation-message").TextContent));
         Assert.Empty(page.FindAll("iframe"));
+        var chapters = RenderPage<StoryChapters>(p => p.Add(x => x.StoryCode, "ST1"));
+        chapters.WaitForAssertion(() => Assert.Equal("An error occurred.", chapters.Find(".validation-message").TextContent));
     }
 }

@@ -80,6 +80,12 @@ public class TestingTests : AppTest
         page.WaitForAssertion(() => Assert.Empty(page.FindAll("[role=dialog]")));
         page.Find(".privevio-carousel-button").Click();
         page.WaitForAssertion(() => Assert.Contains("Digital Test Locked", Dialog(page)));
+        await page.Find(".blazored-modal-close").ClickAsync(new());
+        // The card's own "Take Test" link opens one message, not one for it and one for the card: it
+        // stops the click there (bUnit drops the card's handler once the page re-renders, so it is read).
+        page.Find(".card-footer a").Click();
+        page.WaitForAssertion(() => Assert.Contains("Digital Test Locked", Assert.Single(page.FindAll("[role=dialog]")).TextContent));
+        Assert.True(page.Find(".card-footer a").HasAttribute("blazor:onclick:stoppropagation"));
 
         Able3.Array("progress").Add(new JsonObject
         {
@@ -119,10 +125,12 @@ public class TestingTests : AppTest
         }
         page.Find("form").Submit();
         page.WaitForAssertion(() => Assert.Contains("Congratulations!", Dialog(page)));
-        page.Find("[role=dialog] .btn-main").Click();
+        // Closed with its cross, the message still leaves the result in place of the form.
+        page.Find("[role=dialog] .blazored-modal-close").Click();
 
         page.WaitForAssertion(() => Assert.Equal("100%", page.Find(".inside-circle").TextContent));
         Assert.Contains("Passed", page.Find(".card-body").TextContent);
+        Assert.Empty(page.FindAll("form"));
         Assert.Equal(new[] { 25, 100 }, Able3.List("results").Where(x => (string?)x["userId"] == "u3-alex").Select(x => (int)x["score"]!));
     }
 

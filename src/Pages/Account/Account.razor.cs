@@ -400,6 +400,9 @@ public class Account : ComponentBase
         // are loaded.
         if(!RoleModalShown && Initialized && UserCurrentRole == null)
         {
+            // The flag is set before the modal opens, because the await holds until the modal
+            // returns a result and the page renders again in between.
+            RoleModalShown = true;
             // With no roles there is nothing to select, so the user is sent to add one first.
             // Otherwise they pick from the roles they already have.
             if(UserRoles.Count == 0)
@@ -410,9 +413,6 @@ public class Account : ComponentBase
             {
                 await ShowSelectRoleModalAsync(true);
             }
-            // The flag is set only once the modal has been closed, because the await holds until
-            // the modal returns a result.
-            RoleModalShown = true;
         }
     }
 

@@ -113,14 +113,10 @@ namespace ABLEWeb.Pages.DigitalTest
                 CloseButtonText = "View Result"
             };
 
-            var response = await ModalHelperService.ShowMessageAsync(parameters, "Congratulations!");
+            await ModalHelperService.ShowMessageAsync(parameters, "Congratulations!");
 
-            // The result card replaces the form only when the modal is confirmed. Otherwise the
-            // form stays on screen.
-            if (response.Confirmed)
-            {
-                Result = result;
-            }
+            // The result card replaces the form however the modal is closed.
+            Result = result;
         }
 
         private async Task<DigitalTestResult?> GetExistingResultAsync()

@@ -45,6 +45,8 @@ public class Directory : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<PageTemplate>(0);
+        // A new directory type gives a new template, so its setup runs again for that type.
+        builder.SetKey(DirectoryType);
         builder.AddAttribute(1, "Heading", Styling?.Title);
         builder.AddAttribute(2, "Initialization", EventCallback.Factory.Create(this, InitializeViewAsync));
         builder.AddAttribute(3, "ChildContent", (RenderFragment)BuildDirectory);
@@ -121,6 +123,7 @@ public class Directory : ComponentBase
     /// </summary>
     private async Task InitializeViewAsync()
     {
+        Filter = null;
         ParsedDirectoryType = EnumHelper.ParseCaseInsensitive<Enums.DirectoryType>(DirectoryType);
 
         UserOrganisationListItem profile = await OrganisationService.GetCurrentOrganisationAndRoleAsync();

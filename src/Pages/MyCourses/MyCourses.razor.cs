@@ -68,6 +68,7 @@ namespace ABLEWeb.Pages.MyCourses
 
         private async Task FetchGroupNameAsync()
         {
+            GroupName = null;
             if(GroupKeyProvided())
             {
                 var courseGroups = await CourseService.GetCourseGroupsAsync(OrganisationCode, ABLEVersion);

@@ -74,6 +74,12 @@ namespace ABLEWeb.Pages.Stories
             ABLEVersion ableVersion = await AuthService.GetABLEVersionAsync();
 
             Story = await StoryService.GetStoryAsync(StoryCode, profile.OrganisationCode, ableVersion);
+
+            // The same role check as StoryContent's, so a story the role cannot see fails the page.
+            if (!Story.HasContentAvailable(profile.Role.Name))
+            {
+                throw new InvalidOperationException($"{profile.Role.Name} does not have access to {Story.Name}.");
+            }
             Chapters = Story.Modules.First().Pages.Where(x => x.HasContent(profile.Role.Name)).ToArray();
         }
 

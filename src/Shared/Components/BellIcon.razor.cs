@@ -84,7 +84,14 @@ public class BellIcon : ComponentBase
 
     protected override async Task OnInitializedAsync()
     {
-        Notifications = (await PushNotificationService.GetUnreadPushNotificationsAsync()).ToList();
+        try
+        {
+            Notifications = (await PushNotificationService.GetUnreadPushNotificationsAsync()).ToList();
+        }
+        catch
+        {
+            // A failed call leaves the bell with no notifications; the page shows its own error.
+        }
     }
 
     private async Task OpenNotificationAsync(PushNotificationPreview notification)
