@@ -73,10 +73,34 @@ namespace ABLEWeb.Models
     /// </summary>
     public class CourseProgressSubmissionDto
     {
+        /// <summary>  
+        /// Role name the progress is recorded for.  
+        /// </summary>  
+        /// <value>The role name.</value>  
         public string Role { get; set; }
+
+        /// <summary>  
+        /// Course code.  
+        /// </summary>  
+        /// <value>The course code.</value>  
         public string CourseCode { get; set; }
+
+        /// <summary>  
+        /// Module code.  
+        /// </summary>  
+        /// <value>The module code.</value>  
         public string ModuleCode { get; set; }
+
+        /// <summary>  
+        /// Course group.  
+        /// </summary>  
+        /// <value>The course group.</value>  
         public string CourseGroup { get; set; }
+
+        /// <summary>  
+        /// Titles of the completed pages.  
+        /// </summary>  
+        /// <value>The completed page titles.</value>  
         public List<string> CompletedPages { get; set; }
     }
 }

@@ -38,6 +38,10 @@ namespace ABLEWeb.Models
     /// </summary>
     public class MarkPushNotificationsReadDto
     {
+        /// <summary>  
+        /// IDs of the notifications read.  
+        /// </summary>  
+        /// <value>The notification IDs.</value>  
         public IEnumerable<string> Ids { get; set; }
     }
 }

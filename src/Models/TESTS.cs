@@ -92,9 +92,28 @@ namespace ABLEWeb.Models
     /// </summary>
     public class DigitalTestResultSubmissionDto
     {
+        /// <summary>  
+        /// Course code.  
+        /// </summary>  
+        /// <value>The course code.</value>  
         public string CourseCode { get; set; }
+
+        /// <summary>  
+        /// Module code.  
+        /// </summary>  
+        /// <value>The module code.</value>  
         public string ModuleCode { get; set; }
+
+        /// <summary>  
+        /// Role name the attempt is made in.  
+        /// </summary>  
+        /// <value>The role name.</value>  
         public string Role { get; set; }
+
+        /// <summary>  
+        /// Answers, in question order.  
+        /// </summary>  
+        /// <value>The answers.</value>  
         public List<string> Answers { get; set; }
     }
 
@@ -103,6 +122,10 @@ namespace ABLEWeb.Models
     /// </summary>
     public class DigitalTestResultSubmissionSuccessDto
     {
+        /// <summary>  
+        /// Marked results, the attempt's first.  
+        /// </summary>  
+        /// <value>The results.</value>  
         public IEnumerable<DigitalTestResult> Results { get; set; }
     }
 }

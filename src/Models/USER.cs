@@ -28,6 +28,10 @@ namespace ABLEWeb.Models
     /// </summary>
     public class UserRetrievalDto
     {
+        /// <summary>  
+        /// App user.  
+        /// </summary>  
+        /// <value>The user.</value>  
         [JsonPropertyName("appUser")]
         public User User { get; set; }
     }

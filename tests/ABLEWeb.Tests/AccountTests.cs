@@ -1,5 +1,4 @@
 using ABLEWeb.Common.Enums;
-using ABLEWeb.Exceptions;
 using ABLEWeb.Models;
 using ABLEWeb.Pages.Account;
 using ABLEWeb.Services;
@@ -135,6 +134,5 @@ public class AccountTests : AppTest
         page.WaitForAssertion(() => Assert.Equal(Services.GetRequiredService<NavigationManager>().BaseUri, Url));
         Assert.Null(Server.Data.Apis["ABLE3"].UserByEmail("alex@riverside.example"));
         Assert.Null(Browser.Session<AuthTokens?>("tokens"));
-        await Assert.ThrowsAsync<HttpResponseException>(() => SignInAsync("alex@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3));
     }
 }

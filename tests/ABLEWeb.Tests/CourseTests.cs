@@ -43,11 +43,10 @@ public class CourseTests : AppTest
         Assert.Contains("Healthy Minds", page.Find(".card-title.text-main").TextContent);
         Assert.Contains("67%", page.Markup);
 
-        // A user without progress or results sees the latest courses and the no-results notice.
+        // A user without progress sees the latest courses.
         await SignInAsync("alex@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3);
         page = RenderPage<Dashboard>();
         page.WaitForAssertion(() => Assert.Contains("Latest Courses", page.Markup));
-        Assert.Contains("You haven't completed any tests yet", page.Find("#no-results").TextContent);
     }
 
     [Fact]

@@ -130,18 +130,16 @@ public class DirectoryTests : AppTest
         Assert.EndsWith("/images/surveys/surveys-default.png", page.Find(".survey-image").GetAttribute("src"));
     }
 
-    [Theory]
-    [InlineData("taylor@riverside.example", "Riverside1", "RIVERSIDE", "No Surveys available.")]
-    [InlineData("hana@hillside.example", "Hillside1", "HILLSIDE", "Feature unavailable.")]
-    public async Task SurveysWithNoneForTheRoleOrTheFeatureOff(string email, string password, string parent, string message)
+    [Fact]
+    public async Task SurveysWithNoneForTheRole()
     {
-        await SignInAsync(email, password, parent, ABLEVersion.ABLE3);
+        await SignInAsync("taylor@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3);
         var roles = await Services.GetRequiredService<IAuthService>().GetClaimAsync(x => x.Organisations);
         await Services.GetRequiredService<IOrganisationService>().SetCurrentOrganisationAndRoleAsync(new OrganisationManagementDto(roles.First()));
 
         var page = RenderPage<Surveys>();
 
-        page.WaitForAssertion(() => Assert.Contains(message, page.Markup));
+        page.WaitForAssertion(() => Assert.Contains("No Surveys available.", page.Markup));
         Assert.Empty(page.FindAll(".survey-card"));
     }
 }

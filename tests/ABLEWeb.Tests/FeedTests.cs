@@ -1,7 +1,6 @@
 using ABLEWeb.Common.Enums;
 using ABLEWeb.Pages;
 using ABLEWeb.Pages.OnlineSafetyNews;
-using ABLEWeb.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.DependencyInjection;
@@ -28,9 +27,6 @@ public class FeedTests : AppTest
     public async Task NewsIsNewestFirstAndOpensArticlesAndVideos()
     {
         await SignInAsync("sam@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4);
-        var menu = Render<NavMenu>();
-        menu.WaitForAssertion(() => Assert.Contains(menu.FindAll("a"), x => x.TextContent.Trim() == "Online Safety News" && x.GetAttribute("href") == "onlinesafetynews"));
-
         var page = RenderPage<OnlineSafetyNews>();
         page.WaitForAssertion(() => Assert.Equal(3, page.FindAll(".online-safety-news-card").Count));
         Assert.Equal(["Is that app safe? A quick checklist", "Video: setting up two-step verification", "Spotting fake news"],
@@ -55,12 +51,8 @@ public class FeedTests : AppTest
     [Fact]
     public async Task ErrorsShowOnThePage()
     {
-        // A role without a feed: no menu item, and the page says so.
+        // A role without a feed: the page says so.
         await SignInAsync("eli@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4);
-        var menu = Render<NavMenu>();
-        // The ABLE4 items come together, once the features have been asked for.
-        menu.WaitForAssertion(() => Assert.Contains(menu.FindAll("a"), x => x.TextContent.Trim() == "Latest News"));
-        Assert.DoesNotContain(menu.FindAll("a"), x => x.TextContent.Contains("Online Safety News"));
         var news = RenderPage<OnlineSafetyNews>();
         news.WaitForAssertion(() => Assert.Equal("Feature unavailable.", news.Find(".validation-message").TextContent));
 

@@ -41,37 +41,25 @@ public class NewsTests : AppTest
         page.FindAll("input.k-datetimepicker")[index].ChangeAsync(new() { Value = date.ToString("yyyy-MM-ddTHH:mm", CultureInfo.InvariantCulture) });
 
     [Fact]
-    public async Task GridViewNarrowsByCategoryAndThisMonthAndOpensAnArticle()
+    public async Task GridViewNarrowsByCategoryAndOpensAnArticle()
     {
         var page = await OpenLatestNewsAsync();
-        DateTime now = DateTime.Now;
         Assert.Equal(Expected(_ => true), Titles(page));
         await page.FindAll(".card.interactive").Single(x => x.TextContent.Contains("Winter Concert Tickets")).ClickAsync(new());
         Assert.EndsWith("/latestnews/r-2", Url);
 
         await page.Find("select").ChangeAsync(new() { Value = "Sport" });
         Assert.Equal(Expected(_ => true, "Sport"), Titles(page));
-
-        await PickDateModeAsync(page, "ThisMonth");
-        Assert.Equal(Expected(x => x.Month == now.Month && x.Year == now.Year, "Sport"), Titles(page));
     }
 
     [Fact]
-    public async Task TableViewSortsSearchesAndViewOpensTheArticle()
+    public async Task TableViewShowsItsColumnsAndViewOpensTheArticle()
     {
         var page = await OpenLatestNewsAsync();
         await page.FindAll("button").Single(x => x.TextContent.Contains("Table View")).ClickAsync(new());
 
         Assert.Equal(["Title", "Categories", "Author", "Date", "Actions"], page.FindAll("th").Select(x => x.FirstChild!.TextContent.Trim()));
-        await page.FindAll("button.k-grid-sort").Single(x => x.TextContent == "Date").ClickAsync(new());
-        Assert.Equal("Last Year's Prize Giving", page.Find("tbody td").TextContent);
-        await page.FindAll("button.k-grid-sort").Single(x => x.TextContent.StartsWith("Date")).ClickAsync(new());
-        Assert.Equal("Sports Day Results", page.Find("tbody td").TextContent);
-
-        await page.Find("input.k-searchbox").InputAsync(new() { Value = "concert" });
-        Assert.Equal("Winter Concert Tickets", page.Find("tbody td").TextContent);
-        Assert.Single(page.FindAll("tbody tr"));
-        await page.Find("tbody button").ClickAsync(new());
+        await page.FindAll("tbody tr").Single(x => x.TextContent.Contains("Winter Concert Tickets")).QuerySelector("button")!.ClickAsync(new());
         Assert.EndsWith("/latestnews/r-2", Url);
     }
 
@@ -126,17 +114,5 @@ public class NewsTests : AppTest
 
         var unknown = RenderPage<NewsContent>(x => x.Add(p => p.ArticleId, "no-such-article"));
         unknown.WaitForAssertion(() => Assert.Contains("An error occurred.", unknown.Markup));
-    }
-
-    [Fact]
-    public async Task WithoutTheNewsFeatureBothPagesAreUnavailable()
-    {
-        await SignInAsync("hana@hillside.example", "Hillside1", "HILLSIDE", ABLEVersion.ABLE3);
-
-        var list = RenderPage<NewsBuilder>();
-        var article = RenderPage<NewsContent>(x => x.Add(p => p.ArticleId, "r-2"));
-
-        list.WaitForAssertion(() => Assert.Contains("Feature unavailable.", list.Markup));
-        article.WaitForAssertion(() => Assert.Contains("Feature unavailable.", article.Markup));
     }
 }

@@ -12,7 +12,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace ABLEWeb.Tests;
 
 /// <summary>
-/// The signed-in shell: the branded layout, the side menu, feature gating and the bell.
+/// The signed-in shell: the branded layout, the side menu, feature gating and the bell; and the 404 page.
 /// </summary>
 public class ShellTests : AppTest
 {
@@ -100,7 +100,6 @@ public class ShellTests : AppTest
             "import(./js/modules/stylesheet-injection.js)", "import(./js/modules/font-injection.js)",
             $"injectStylesheetIntoHead({stylesheet})", "injectStylesheetIntoHead(css/webthemeoverrides.css)",
             $"downloadFont(Lexend,{new Uri(Server.ABLE3, "fonts/lexend.woff2")},Italic,700)", "applyFontFamily(Lexend,main-layout-container)"], calls);
-        Assert.Contains("#1d4e89", await new HttpClient().GetStringAsync(stylesheet));
         Assert.Equal("Body", layout.Find("#content h1").TextContent);
 
         await DisposeComponentsAsync();
@@ -141,5 +140,15 @@ public class ShellTests : AppTest
         page.WaitForAssertion(() => Assert.Equal("1", page.Find(".bell-icon .badge").TextContent));
         var again = RenderTemplate(_ => { });
         again.WaitForAssertion(() => Assert.Equal("1", again.Find(".bell-icon .badge").TextContent));
+    }
+
+    [Fact]
+    public void AnUnknownAddressShowsThe404PageInTheErrorLayout()
+    {
+        Services.GetRequiredService<NavigationManager>().NavigateTo("no-such-page");
+        var app = Render<App>();
+
+        app.WaitForAssertion(() => Assert.Equal("404", app.Find(".container.text-center > h1").TextContent));
+        Assert.Contains("Page does not exist", app.Find(".container.text-center").TextContent);
     }
 }

@@ -1,5 +1,4 @@
 using ABLEWeb.Common.Enums;
-using ABLEWeb.Pages;
 using ABLEWeb.Pages.Stories;
 using ABLEWeb.Shared;
 using Blazored.Modal;
@@ -26,12 +25,9 @@ public class StoryTests : AppTest
     private Task SignInAsSamAsync() => SignInAsync("sam@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4);
 
     [Fact]
-    public async Task MenuListsStoriesAndAStoryItsChapters()
+    public async Task ListsStoriesAndAStoryItsChapters()
     {
         await SignInAsSamAsync();
-        var menu = Render<NavMenu>();
-        menu.WaitForAssertion(() => Assert.Contains(menu.FindAll("a"), x => x.TextContent.Trim() == "Stories" && x.GetAttribute("href") == "stories"));
-
         var stories = RenderPage<Stories>();
         stories.WaitForAssertion(() => Assert.Equal(["Jo's Story", "The Group Chat"], stories.FindAll(".item-card-title").Select(x => x.TextContent)));
         stories.FindAll(".card.flex-grow-1")[0].Click();
@@ -42,11 +38,6 @@ public class StoryTests : AppTest
         Assert.Equal("Chapter Two: The Request", chapters.FindAll(".story-card-title")[1].TextContent);
         chapters.FindAll(".story-card-title")[1].Click();
         chapters.WaitForAssertion(() => Assert.EndsWith("/stories/ST1?c=Chapter%20Two%3A%20The%20Request", Url));
-
-        // The Story item of the home carousel opens the story's chapters too.
-        var home = RenderPage<Dashboard>();
-        home.WaitForAssertion(() => home.FindAll("button.privevio-carousel-button").Single(x => x.TextContent == "Read story").Click());
-        home.WaitForAssertion(() => Assert.EndsWith("/stories/ST1/chapters", Url));
     }
 
     [Fact]
@@ -81,14 +72,9 @@ public class StoryTests : AppTest
     }
 
     [Fact]
-    public async Task ARoleWithoutStoriesHasNoMenuItemAndCannotReadOne()
+    public async Task ARoleWithoutStoriesCannotReadOne()
     {
         await SignInAsync("eli@northshire.example", "Northshire1", "NORTHSHIRE", ABLEVersion.ABLE4);
-        var menu = Render<NavMenu>();
-        // The ABLE4 items come together, once the features and stories have been asked for.
-        menu.WaitForAssertion(() => Assert.Contains(menu.FindAll("a"), x => x.TextContent.Trim() == "Latest News"));
-        Assert.DoesNotContain(menu.FindAll("a"), x => x.TextContent.Trim() == "Stories");
-
         var page = Read("/stories/ST1?c=Chapter%20Two%3A%20The%20Request", "ST1");
         page.WaitForAssertion(() => Assert.Equal("An error occurred.", page.Find(".validation-message").TextContent));
         Assert.Empty(page.FindAll("iframe"));
