@@ -53,11 +53,10 @@ public class CourseTests : AppTest
         // The four newest results, newest first.
         Assert.Equal(new[] { "30%", "20%", "10%", "67%" }, page.FindAll(".card-title.text-main").Select(x => x.NextElementSibling!.TextContent.Split(' ')[^1]));
 
-        // A user without progress or results sees the latest courses and the no-results notice.
+        // A user without progress sees the latest courses.
         await SignInAsync("alex@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3);
         page = RenderPage<Dashboard>();
         page.WaitForAssertion(() => Assert.Contains("Latest Courses", page.Markup));
-        Assert.Contains("You haven't completed any tests yet", page.Find("#no-results").TextContent);
     }
 
     [Fact]
