@@ -135,29 +135,11 @@ public sealed class StandInServer : IAsyncDisposable
 
     #endregion
 
-    /// <summary>
-    /// Starts the stand-in on loopback; ports of 0 take free ones. The data file defaults to the sample
-    /// beside the server; the access-token lifetime to the settings' value.
-    /// </summary>
-    public static async Task<StandInServer> StartAsync(string? dataFile = null, int functionsPort = 0, int able3Port = 0, int able4Port = 0, int? accessTokenLifetimeSeconds = null)
+    /// <summary>Starts the stand-in on free loopback ports; the access-token lifetime is the settings' one when none is given.</summary>
+    public static async Task<StandInServer> StartAsync(int? accessTokenLifetimeSeconds)
     {
-        var args = new List<string>
-        {
-            $"--StandIn:Ports:{Program.AzureFunctions}={functionsPort}",
-            $"--StandIn:Ports:ABLE3={able3Port}",
-            $"--StandIn:Ports:ABLE4={able4Port}",
-        };
-        if (dataFile is not null)
-        {
-            args.Add($"--StandIn:DataFile={Path.GetFullPath(dataFile)}");
-        }
-
-        if (accessTokenLifetimeSeconds is not null)
-        {
-            args.Add($"--StandIn:AccessTokenLifetimeSeconds={accessTokenLifetimeSeconds}");
-        }
-
-        WebApplication app = Program.Build(args.ToArray());
+        string[] ports = [$"--StandIn:Ports:{Program.AzureFunctions}=0", "--StandIn:Ports:ABLE3=0", "--StandIn:Ports:ABLE4=0"];
+        WebApplication app = Program.Build(accessTokenLifetimeSeconds is null ? ports : [.. ports, $"--StandIn:AccessTokenLifetimeSeconds={accessTokenLifetimeSeconds}"]);
         await app.StartAsync();
 
         return new StandInServer(app);

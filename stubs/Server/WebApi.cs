@@ -92,7 +92,7 @@ public static class WebApi
 
             http.HttpContext.Response.Headers["X-Refresh-Token"] = tokens.Value.RefreshToken;
             http.HttpContext.Response.Headers.Authorization = $"Bearer {tokens.Value.AccessToken}";
-            return c.Json(new JsonObject { ["accessToken"] = tokens.Value.AccessToken, ["refreshToken"] = tokens.Value.RefreshToken });
+            return Results.Ok();
         }));
 
         api.MapDelete("appuser/deleteappuser/{userId}", (HttpRequest http, string userId) => Call.Handle(http, c => c.Authenticate(userId, out JsonObject user) ?? DeleteUser(c.Store, user)));
@@ -108,29 +108,9 @@ public static class WebApi
             c.Store.Array("passwordResetRequests").Add(new JsonObject
             {
                 ["email"] = Str(user, "email"),
-                ["code"] = Random.Shared.Next(100000, 1000000).ToString(),
                 ["requestedTime"] = DateTimeOffset.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"),
             });
             return c.Json(new JsonObject { ["message"] = "A password reset email has been sent." });
-        }));
-
-        api.MapPost("resetpassword", (HttpRequest http) => Call.HandleAsync(http, c =>
-        {
-            JsonObject? request = c.Store.List("passwordResetRequests").FirstOrDefault(x => Str(x, "code") == c.Text("code"));
-            JsonObject? user = request is null ? null : c.Store.UserByEmail(Str(request, "email"));
-            if (user is null)
-            {
-                return Program.Error(400, "Invalid or expired reset code.");
-            }
-
-            if (string.IsNullOrWhiteSpace(c.Text("newPassword")) || c.Text("newPassword") != c.Text("confirmPassword"))
-            {
-                return Program.Error(400, "Passwords do not match.");
-            }
-
-            user["password"] = c.Text("newPassword");
-            c.Store.Array("passwordResetRequests").Remove(request);
-            return c.Json(new JsonObject { ["message"] = "Your password has been reset." });
         }));
 
         api.MapPost("appuser/addschool/{userId}", (HttpRequest http, string userId) => Call.HandleAsync(http, c =>
@@ -236,15 +216,13 @@ public static class WebApi
                 && (x["suspended"]?.GetValue<bool>() != true || IsTrue(includeSuspended)))));
         }));
 
-        api.MapGet("organisations/roles/{org}", (HttpRequest http, string org) => Call.Handle(http, c => c.WithOrganisation(org, o => c.Json(new JsonArray(c.Store.Roles(o).Select(x => (JsonNode)PublicRole(x)).ToArray())))));
-
         api.MapGet("organisations/{org}", (HttpRequest http, string org) => Call.Handle(http, c => c.WithOrganisation(org, o => c.Json(c.Store.PublicOrganisation(o)))));
 
         api.MapGet("organisations/{org}/standalone", (HttpRequest http, string org) => Call.Handle(http, c => c.WithOrganisation(org, o =>
             Results.Text((!c.Store.Organisations.Any(x => Same(Str(x, "parentCode"), org))).ToString().ToLowerInvariant(), "text/plain"))));
 
         api.MapGet("organisations/{org}/country", (HttpRequest http, string org) => Call.Handle(http, c => c.WithOrganisation(org, o =>
-            Results.Text(c.Store.Inherited(o, "country")?.ToString() ?? "England", "text/plain"))));
+            c.Store.Inherited(o, "country") is JsonNode country ? Results.Text(country.ToString(), "text/plain") : Program.Error(404, "No country for this organisation."))));
 
         api.MapGet("organisations/{org}/integrations", (HttpRequest http, string org) => Call.Handle(http, c => c.Authenticate(null, out _)
             ?? c.WithOrganisation(org, o => c.Json(c.Store.Features(o)))));
@@ -327,9 +305,6 @@ public static class WebApi
         api.MapGet("organisations/{org}/images/{imageId}", (HttpRequest http, string org, string imageId) => Call.Handle(http, c => c.WithOrganisation(org, o =>
             c.Store.Inherited(o, "images")?[imageId] is JsonNode url ? Results.Text(c.Resolve(url.ToString()), "text/plain") : Program.Error(404, $"No image \"{imageId}\"."))));
 
-        api.MapGet("organisations/{org}/carousels", (HttpRequest http, string org) => Call.Handle(http, c =>
-            c.Json(new JsonArray(InLineage(c.Store, "carousels", org).Select(x => (JsonNode)Carousel(c.Store, x, null)).ToArray()))));
-
         api.MapGet("organisations/{org}/carousels/groups/{groupId}", (HttpRequest http, string org, string groupId, string? roleId) => Call.Handle(http, c =>
             c.Json(new JsonArray(InLineage(c.Store, "carousels", org).Where(x => Same(Str(x, "group"), groupId)).Select(x => (JsonNode)Carousel(c.Store, x, roleId)).ToArray()))));
 
@@ -373,9 +348,9 @@ public static class WebApi
         api.MapGet("courses/groups/organisations/{org}", (HttpRequest http, string org) => Call.Handle(http, c => c.Json(Owned(c.Store, "courseGroups", org))));
 
         api.MapGet("courses/organisations/{org}/{courseGroup}/total-quiz-questions", (HttpRequest http, string org, string courseGroup) => Call.Handle(http, c =>
-            Owned(c.Store, "courseGroups", org).FirstOrDefault(x => Same(Str(x, "groupKey"), courseGroup)) is JsonObject group
-                ? Results.Text(Str(group, "totalQuizQuestions") ?? "5", "text/plain")
-                : Program.Error(404, "Unknown course group.")));
+            Owned(c.Store, "courseGroups", org).FirstOrDefault(x => Same(Str(x, "groupKey"), courseGroup))?["totalQuizQuestions"] is JsonNode total
+                ? Results.Text(total.ToString(), "text/plain")
+                : Program.Error(404, "No total of quiz questions for this course group.")));
 
         api.MapGet("courses/progression", (HttpRequest http, string? courseGroup, string? courseCode, string? role) => Call.Handle(http, c =>
             c.Authenticate(null, out JsonObject user) ?? c.Json(Progress(c.Store, Str(user, "id")!, courseGroup, courseCode, role))));
@@ -417,7 +392,7 @@ public static class WebApi
             List<string> completed = (c.Body["completedPages"] as JsonArray ?? []).Select(x => x?.ToString() ?? string.Empty).Where(x => x.Length > 0).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
             moduleProgress["completedPages"] = new JsonArray(completed.Select(x => (JsonNode)x).ToArray());
             moduleProgress["completed"] = PagesFor(module, role).All(page => completed.Any(x => Same(Squash(x), Squash(page))));
-            item["lastRead"] = DateTimeOffset.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            item["lastRead"] = DateTimeOffset.UtcNow.ToString("o");
 
             return c.Json(Progress(c.Store, userId, null, courseCode, null).FirstOrDefault() ?? new JsonObject { ["progress"] = new JsonArray() });
         }));
@@ -449,9 +424,9 @@ public static class WebApi
         JsonObject? item = (module?["tests"] as JsonArray ?? []).OfType<JsonObject>().Where(x => Str(x, "type") is "Digital" or "Test")
             .SelectMany(x => (x["contentItems"] as JsonArray ?? []).OfType<JsonObject>()).FirstOrDefault(x => Same(Str(x, "role"), role));
         JsonObject? questions = item is null ? null : c.Store.Root["questions"]?[Str(item, "questionsUrl")!.Split('/')[^1]] as JsonObject;
-        if (course is null || questions is null)
+        if (course is null || questions?["passMark"] is null)
         {
-            return Program.Error(404, "No digital test for this course, module and role.");
+            return Program.Error(404, "No digital test with a pass mark for this course, module and role.");
         }
 
         List<string?> rightAnswers = (questions["digitalTestQuestions"] as JsonArray ?? []).Select(x => Str(x, "rightAnswer")).ToList();
@@ -471,9 +446,9 @@ public static class WebApi
             ["module"] = moduleCode,
             ["courseName"] = Str(course, "name"),
             ["score"] = score,
-            ["passed"] = score >= (questions["passMark"]?.GetValue<int>() ?? 80),
+            ["passed"] = score >= questions["passMark"]!.GetValue<int>(),
             ["isCpd"] = course["isCpd"]?.GetValue<bool>() ?? false,
-            ["submitTime"] = DateTimeOffset.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"),
+            ["submitTime"] = DateTimeOffset.UtcNow.ToString("o"),
         };
         c.Store.Array("results").Add(result);
 
@@ -530,7 +505,7 @@ public static class WebApi
                 return Program.Error(404, "Content not found.");
             }
 
-            string type = Path.GetExtension(id) switch { ".txt" => "text/plain", ".css" => "text/css", ".json" => "application/json", _ => "text/html" };
+            string type = Path.GetExtension(id) == ".txt" ? "text/plain" : "text/html";
             return Results.Text(type == "text/html" ? content.ToString().Replace("~/", c.Resolve("~/")) : content.ToString(), type, Encoding.UTF8);
         }));
 

@@ -68,7 +68,7 @@ public class FeedTests : AppTest
         var external = Open<External>("/external/x", p => p.Add(x => x.UrlBase64, Encode("javascript:alert(1)")));
         external.WaitForAssertion(() => Assert.Equal("An error occurred.", external.Find(".validation-message").TextContent));
         Assert.Empty(external.FindAll("object"));
-        var video = Open<Video>("/video/Flickr/abc", p => p.Add(x => x.Platform, "Flickr").Add(x => x.VideoId, "abc"));
+        var video = Open<Video>("/video/Vidzeal/abc", p => p.Add(x => x.Platform, "Vidzeal").Add(x => x.VideoId, "abc"));
         video.WaitForAssertion(() => Assert.Equal("An error occurred.", video.Find(".validation-message").TextContent));
         Assert.Empty(video.FindAll("iframe"));
     }

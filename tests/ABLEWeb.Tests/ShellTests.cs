@@ -87,7 +87,7 @@ public class ShellTests : AppTest
     {
         lock (Server.Data.Apis["ABLE3"].Sync)
         {
-            Server.Data.Apis["ABLE3"].Organisation("RIVERSIDE")!["font"] = JsonNode.Parse("""{"faces": [{"familyName": "Lexend", "fileUrl": "~/fonts/lexend.woff2", "style": "Italic", "weight": 700}]}""");
+            Server.Data.Apis["ABLE3"].Organisation("RIVERSIDE")!["font"] = JsonNode.Parse("""{"faces": [{"familyName": "Quillbrook", "fileUrl": "~/fonts/quillbrook.woff2", "style": "Italic", "weight": 700}]}""");
         }
 
         await SignInAsync("alex@riverside.example", "Riverside1", "RIVERSIDE", ABLEVersion.ABLE3);
@@ -99,7 +99,7 @@ public class ShellTests : AppTest
         Assert.Equal([
             "import(./js/modules/stylesheet-injection.js)", "import(./js/modules/font-injection.js)",
             $"injectStylesheetIntoHead({stylesheet})", "injectStylesheetIntoHead(css/webthemeoverrides.css)",
-            $"downloadFont(Lexend,{new Uri(Server.ABLE3, "fonts/lexend.woff2")},Italic,700)", "applyFontFamily(Lexend,main-layout-container)"], calls);
+            $"downloadFont(Quillbrook,{new Uri(Server.ABLE3, "fonts/quillbrook.woff2")},Italic,700)", "applyFontFamily(Quillbrook,main-layout-container)"], calls);
         Assert.Contains("#1d4e89", await new HttpClient().GetStringAsync(stylesheet));
         Assert.Equal("Body", layout.Find("#content h1").TextContent);
 

@@ -6,8 +6,7 @@ namespace Telerik.Blazor.Components;
 
 /// <summary>
 /// Renders its content in its own pass, which comes after the components before it in the same
-/// parent have received their parameters: the grid and the stepper draw with it once their columns
-/// and steps have registered.
+/// parent have received their parameters: the grid draws with it once its columns have registered.
 /// </summary>
 internal sealed class DeferredContent : ComponentBase
 {

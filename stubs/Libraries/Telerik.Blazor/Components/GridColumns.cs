@@ -41,19 +41,13 @@ public class GridColumn : ComponentBase, IDisposable
 }
 
 /// <summary>
-/// A column of checkboxes that select rows; SelectAll adds one in the header for every row.
+/// A column of checkboxes that select rows, only declared: its one user adds it for a selection mode
+/// that is never set, and the grid draws no selection.
 /// </summary>
-public class GridCheckboxColumn : ComponentBase, IDisposable
+public class GridCheckboxColumn : ComponentBase
 {
-    [CascadingParameter]
-    private IGridContext? Grid { get; set; }
-
     [Parameter]
     public bool SelectAll { get; set; }
-
-    protected override void OnInitialized() => Grid?.AddColumn(this);
-
-    public void Dispose() => Grid?.RemoveColumn(this);
 }
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for Telerik.Blazor's TelerikGrid: a plain HTML table that shows, sorts, filters, searches, selects and pages its data.
+// Stand-in for Telerik.Blazor's TelerikGrid: a plain HTML table that shows, sorts, filters, searches and pages its data.
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -33,7 +33,6 @@ public class TelerikGrid<TItem> : ComponentBase, IGridContext
 {
     private readonly List<IComponent> Columns = new();
     private readonly Dictionary<GridColumn, string> Filters = new();
-    private readonly List<TItem> SelectedItems = new();
     private string? SearchText;
     private GridColumn? SortColumn;
     private bool SortDescending;
@@ -58,12 +57,12 @@ public class TelerikGrid<TItem> : ComponentBase, IGridContext
     [Parameter]
     public GridFilterMode FilterMode { get; set; }
 
+    /// <summary>
+    /// Taken with SelectedItemsChanged but not used: the only grid user never sets a selection mode, so no row is selected.
+    /// </summary>
     [Parameter]
     public GridSelectionMode SelectionMode { get; set; }
 
-    /// <summary>
-    /// Receives every selected item after each change of the selection.
-    /// </summary>
     [Parameter]
     public EventCallback<IEnumerable<TItem>> SelectedItemsChanged { get; set; }
 
@@ -151,7 +150,7 @@ public class TelerikGrid<TItem> : ComponentBase, IGridContext
                 _ => null
             });
             builder.OpenRegion(6);
-            BuildHeader(builder, column, pageRows);
+            BuildHeader(builder, column);
             builder.CloseRegion();
             builder.CloseElement();
         }
@@ -162,7 +161,6 @@ public class TelerikGrid<TItem> : ComponentBase, IGridContext
         foreach (TItem item in pageRows)
         {
             builder.OpenElement(6, "tr");
-            builder.AddAttribute(7, "class", SelectedItems.Contains(item) ? "k-selected" : null);
             foreach (IComponent column in Columns)
             {
                 builder.OpenElement(8, "td");
@@ -200,18 +198,10 @@ public class TelerikGrid<TItem> : ComponentBase, IGridContext
         }
     }
 
-    private void BuildHeader(RenderTreeBuilder builder, IComponent column, List<TItem> pageRows)
+    private void BuildHeader(RenderTreeBuilder builder, IComponent column)
     {
         switch (column)
         {
-            case GridCheckboxColumn checkboxColumn when checkboxColumn.SelectAll:
-                builder.OpenElement(0, "input");
-                builder.AddAttribute(1, "type", "checkbox");
-                builder.AddAttribute(2, "aria-label", "Select all");
-                builder.AddAttribute(3, "checked", pageRows.Count > 0 && pageRows.All(SelectedItems.Contains));
-                builder.AddAttribute(4, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, args => SelectAllAsync(pageRows, args.Value is true)));
-                builder.CloseElement();
-                break;
             case GridColumn dataColumn:
                 if (Sortable && dataColumn.Sortable)
                 {
@@ -249,14 +239,6 @@ public class TelerikGrid<TItem> : ComponentBase, IGridContext
     {
         switch (column)
         {
-            case GridCheckboxColumn:
-                builder.OpenElement(0, "input");
-                builder.AddAttribute(1, "type", "checkbox");
-                builder.AddAttribute(2, "aria-label", "Select");
-                builder.AddAttribute(3, "checked", SelectedItems.Contains(item));
-                builder.AddAttribute(4, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, () => ToggleSelectionAsync(item)));
-                builder.CloseElement();
-                break;
             case GridColumn dataColumn when dataColumn.Template is not null:
                 builder.AddContent(5, dataColumn.Template, item!);
                 break;
@@ -344,31 +326,6 @@ public class TelerikGrid<TItem> : ComponentBase, IGridContext
     {
         Filters[column] = text ?? string.Empty;
         Page = 1;
-    }
-
-    private async Task ToggleSelectionAsync(TItem item)
-    {
-        if (!SelectedItems.Remove(item))
-        {
-            if (SelectionMode == GridSelectionMode.Single)
-            {
-                SelectedItems.Clear();
-            }
-            SelectedItems.Add(item);
-        }
-
-        await SelectedItemsChanged.InvokeAsync(SelectedItems.ToList());
-    }
-
-    private async Task SelectAllAsync(List<TItem> pageRows, bool selected)
-    {
-        SelectedItems.RemoveAll(pageRows.Contains);
-        if (selected)
-        {
-            SelectedItems.AddRange(pageRows);
-        }
-
-        await SelectedItemsChanged.InvokeAsync(SelectedItems.ToList());
     }
     #endregion
 }
