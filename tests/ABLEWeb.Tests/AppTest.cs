@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using ABLEWeb.Common.Enums;
 using ABLEWeb.Helpers;
 using ABLEWeb.Models;
@@ -85,4 +86,12 @@ public abstract class AppTest : BunitContext, IAsyncLifetime
     }
 
     protected string Url => Services.GetRequiredService<NavigationManager>().Uri;
+
+    /// <summary>Stores a digital test result of Sam's (Oakwood Pupil) for module M1, submitted that many days ago.</summary>
+    protected void AddSamsResult(string course, string courseName, int score, bool isCpd, int daysAgo) =>
+        Server.Data.Apis["ABLE4"].Array("results").Add(new JsonObject
+        {
+            ["userId"] = "u4-sam", ["role"] = "Pupil", ["course"] = course, ["module"] = "M1", ["courseName"] = courseName,
+            ["score"] = score, ["isCpd"] = isCpd, ["submitTime"] = DateTime.UtcNow.AddDays(-daysAgo).ToString("O"),
+        });
 }

@@ -1,4 +1,3 @@
-using System.Text.Json.Nodes;
 using ABLEWeb.Common.Enums;
 using ABLEWeb.Models;
 using ABLEWeb.Pages;
@@ -36,11 +35,7 @@ public class CourseTests : AppTest
         // Three newer attempts beside Sam's two (67 five days ago, 33 six days ago).
         foreach (var (score, days) in new[] { (10, 3), (20, 2), (30, 1) })
         {
-            Server.Data.Apis["ABLE4"].Array("results").Add(new JsonObject
-            {
-                ["userId"] = "u4-sam", ["role"] = "Pupil", ["course"] = "OS102", ["module"] = "M1", ["courseName"] = "Social Media Smarts",
-                ["score"] = score, ["isCpd"] = false, ["submitTime"] = DateTime.UtcNow.AddDays(-days).ToString("O"),
-            });
+            AddSamsResult("OS102", "Social Media Smarts", score, false, days);
         }
         var page = RenderPage<Dashboard>();
 
@@ -189,7 +184,6 @@ public class CourseTests : AppTest
         Assert.Equal(new[] { "Take a Quick Quiz" }, page.WaitForElement("[role=dialog]").QuerySelectorAll("#multi-button-modal-buttons button").Select(x => x.TextContent));
 
         // A free course has no Mark as Done and no lock.
-
         await SignInSamAsync();
         page = RenderPage<CourseContent>(p => p.Add(x => x.CourseCode, "OS102").Add(x => x.ModuleCode, "M1"));
         page.WaitForAssertion(() => Assert.False(page.Find("#next").HasAttribute("disabled")));

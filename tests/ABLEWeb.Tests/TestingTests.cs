@@ -141,11 +141,7 @@ public class TestingTests : AppTest
         // Beside Sam's two Healthy Minds attempts (67 five days ago, 33 six days ago).
         foreach (var (code, name, score, cpd, days) in new[] { ("OS101", "Staying Safe Online", 100, true, 8), ("OS102", "Social Media Smarts", 50, false, 1) })
         {
-            Server.Data.Apis["ABLE4"].Array("results").Add(new JsonObject
-            {
-                ["userId"] = "u4-sam", ["role"] = "Pupil", ["course"] = code, ["module"] = "M1", ["courseName"] = name,
-                ["score"] = score, ["isCpd"] = cpd, ["submitTime"] = DateTime.UtcNow.AddDays(-days).ToString("O"),
-            });
+            AddSamsResult(code, name, score, cpd, days);
         }
         var page = RenderPage<Certificates>();
         string[] Cards() => page.FindAll(".card-title").Select(x => $"{x.TextContent} {x.NextElementSibling!.TextContent.Split(' ')[^1]}").ToArray();
