@@ -20,9 +20,9 @@ namespace ABLEWeb.Attributes
             if (value == null || (value is string && string.IsNullOrWhiteSpace(value as string)))
             {
                 var other = GetOtherPropertyValue(validationContext);
-                // A missing value fails unless it equals the other property's value, so two nulls
-                // pass but an empty string against null fails.
-                if (!Equals(value, other))
+                // A missing value fails only when the other property is provided, that is neither
+                // null nor a blank string.
+                if (other != null && !(other is string && string.IsNullOrWhiteSpace(other as string)))
                 {
                     return new ValidationResult(ErrorMessage ?? $"The field {validationContext.DisplayName} is required.");
                 }

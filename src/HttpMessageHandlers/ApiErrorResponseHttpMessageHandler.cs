@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
+using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using ABLEWeb.Exceptions;
@@ -51,8 +52,10 @@ namespace ABLEWeb.HttpMessageHandlers
                 await AuthService.RefreshAsync(cancellationToken);
 
                 // Sends the same request object a second time, now with the refreshed access token;
-                // the retried response replaces the 401 and goes through the error check that follows.
+                // the retried response replaces the 401, which is released, and goes through the
+                // error check that follows.
                 request.Headers.Authorization = new AuthenticationHeaderValue(HttpClientMetadata.WebApi.AuthorizationScheme, (await AuthService.GetTokensAsync(cancellationToken)).AccessToken);
+                response.Dispose();
                 response = await base.SendAsync(request, cancellationToken);
             }
 
@@ -61,11 +64,19 @@ namespace ABLEWeb.HttpMessageHandlers
 
         private async Task<HttpResponseException> CreateExceptionFromBadResponseAsync(HttpResponseMessage response, CancellationToken cancellationToken = default)
         {
-            // Expects the error body to be JSON in ApiErrorResponse form; its Error text becomes
-            // the exception message.
-            ApiErrorResponse apiError = await response.Content.ReadFromJsonAsync<ApiErrorResponse>(cancellationToken);
+            // A JSON error body in ApiErrorResponse form gives its Error text as the exception
+            // message; an empty or non-JSON body, such as a plain 401 or a server's error page,
+            // gives the status's reason phrase.
+            ApiErrorResponse? apiError = null;
+            try
+            {
+                apiError = await response.Content.ReadFromJsonAsync<ApiErrorResponse>(cancellationToken);
+            }
+            catch (JsonException)
+            {
+            }
 
-            return new HttpResponseException(response.StatusCode, apiError.Error);
+            return new HttpResponseException(response.StatusCode, apiError?.Error ?? response.ReasonPhrase ?? response.StatusCode.ToString());
         }
     }
 }

@@ -171,8 +171,8 @@ namespace ABLEWeb.Modals
                 builder.AddAttribute(21, "value", AddRoleViewModel.PinCode);
                 builder.AddAttribute(22, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, x => HandleLoginCodeChanged(x.Value.ToString())));
                 builder.AddAttribute(23, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleLoginCodeFieldKeyDown));
-                // Uses the flag set by the previous keydown handler, so blocking applies to the
-                // rendered state before this key's handler runs.
+                // In WebAssembly the keydown handler runs, and the field re-renders, before the
+                // browser reads this flag, so each key is judged by its own keydown.
                 builder.AddEventPreventDefaultAttribute(24, "onkeydown", LoginCodeFieldKeyDownPreventDefault);
                 builder.CloseElement();
 

@@ -132,6 +132,7 @@ public class CourseGroupSelection : ComponentBase
         catch (HttpResponseException)
         {
             Error = true;
+            StateHasChanged();
         }
 
         await Loader.HideLoader();

@@ -186,8 +186,8 @@ public class AuthService : IAuthService {
         request.Content = cancellationToken.IsCancellationRequested ? null : JsonContent.Create(details);
 
         if (cancellationToken.IsCancellationRequested is false) {
-            // The response is discarded, so the caller gets no indication whether the reset
-            // request succeeded.
+            // The response is discarded; a failed status reaches the caller as the
+            // HttpResponseException that the client's handler throws.
             _ = await httpClient.SendAsync(request, cancellationToken);
         }
     }

@@ -53,8 +53,8 @@ namespace ABLEWeb.Services
             // Once cancellation is requested no request is sent, and the next line returns null
             // without reading the response.
             HttpResponseMessage? response = cancellationToken.IsCancellationRequested ? null : await httpClient.PutAsJsonAsync($"courses/progression", progression, cancellationToken);
-            // The response body is read whatever its status code, so an error body is parsed as
-            // CourseProgress.
+            // A failed status never reaches the read: the client's handler throws an
+            // HttpResponseException for it.
             return cancellationToken.IsCancellationRequested ? null : await response.Content.ReadFromJsonAsync<CourseProgress>();
         }
 

@@ -94,8 +94,8 @@ namespace ABLEWeb.Services
             {
                 var httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", authTokens.AccessToken);
 
-                // The response status is not checked; an error body is still read as a
-                // UserRetrievalDto.
+                // A failed status never reaches the read: the client's handler throws an
+                // HttpResponseException for it.
                 var response = await httpClient.PostAsJsonAsync($"appuser/addschool/{currentUserId}", data);
 
                 var userRetrievalDto = await response.Content.ReadFromJsonAsync<UserRetrievalDto>();
@@ -192,12 +192,12 @@ namespace ABLEWeb.Services
 
         /// <summary>
         /// Role names sorted with the default string comparer, taken from the cached or fetched
-        /// roles.
+        /// roles; null when the roles are null, as when cancelled.
         /// </summary>
         public async Task<IEnumerable<string>> GetRoleNamesAsync(string organisationCode, CancellationToken cancellationToken = default)
         {
             return (await this.GetRolesAsync(organisationCode, cancellationToken))
-                .Select(x => x.Name).OrderBy(x => x);
+                ?.Select(x => x.Name).OrderBy(x => x);
         }
 
         /// <summary>
@@ -261,10 +261,8 @@ namespace ABLEWeb.Services
                 .GetFromJsonAsync<IEnumerable<OrganisationIdentifiers>>($"organisations/parents?feature={WebApiFeature.WebApp}", cancellationToken);
 
             //ABLE 3 does not have authority organisations, so they need to be marked as public
-            if (!cancellationToken.IsCancellationRequested && ableVersion == Common.Enums.ABLEVersion.ABLE3)
+            if (!cancellationToken.IsCancellationRequested && ableVersion == Common.Enums.ABLEVersion.ABLE3 && parentIdentifiers is not null)
             {
-                // Throws NullReferenceException if the API returned null for ABLE 3, since this
-                // runs before the null-safe sort.
                 foreach (var item in parentIdentifiers)
                     item.IsPublic = true;
             }

@@ -43,7 +43,7 @@ namespace ABLEWeb.Services
                 return false;
 
             // The token is not passed to this request, so cancellation is only checked around it.
-            var response = await httpClient.GetAsync($"stories/{organisationCode}/exist?role={role}");
+            using var response = await httpClient.GetAsync($"stories/{organisationCode}/exist?role={role}");
 
             if (cancellationToken.IsCancellationRequested)
                 return false;

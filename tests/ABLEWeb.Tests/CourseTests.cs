@@ -99,12 +99,24 @@ public class CourseTests : AppTest
         page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".item-card-title").Count));
         await page.FindAll(".mb-4 > .card")[1].ClickAsync(new());
         Assert.EndsWith("/mycourses?group=wellbeing", Url);
+        // A card's Explore link goes there too, and its click stops there, so the card does not
+        // raise it again (bUnit drops the card's handler once the page re-renders, so it is read).
+        page = Open<CourseGroupSelection>("/selectcoursegroup?action=Course");
+        var explore = page.WaitForElement(".card-footer a");
+        Assert.True(explore.HasAttribute("blazor:onclick:stoppropagation"));
+        await explore.ClickAsync(new());
+        Assert.EndsWith("/mycourses?group=online-safety", Url);
 
         // Only the online-safety group has quick quizzes for a pupil: straight through to it.
         Open<CourseGroupSelection>("/selectcoursegroup?action=QuickQuiz");
         page.WaitForAssertion(() => Assert.EndsWith("/quickquizzes?group=online-safety", Url));
 
         page = Open<CourseGroupSelection>("/selectcoursegroup?action=Bogus");
+        page.WaitForAssertion(() => Assert.Contains("An error occurred.", page.Find(".validation-message").TextContent));
+
+        // A course list the back end refuses (no organisation to list them for) shows the error too.
+        Browser.SessionStorage["userDomainParentOrganisationCode"] = "null";
+        page = Open<CourseGroupSelection>("/selectcoursegroup?action=Course");
         page.WaitForAssertion(() => Assert.Contains("An error occurred.", page.Find(".validation-message").TextContent));
     }
 
@@ -124,6 +136,12 @@ public class CourseTests : AppTest
         Assert.Contains("See courses", page.Find(".privevio-carousel").TextContent);
         Assert.Equal(new[] { "Staying Safe Online", "Staying Safe Online", "Social Media Smarts" }, page.FindAll(".course-card-title").Select(x => x.TextContent));
         Assert.All(page.FindAll(".progress-bar"), x => Assert.Contains("width: 33%", x.GetAttribute("style")));
+
+        // A card's link opens the course, and its click stops there.
+        var link = page.FindAll(".card-footer a")[0];
+        Assert.True(link.HasAttribute("blazor:onclick:stoppropagation"));
+        await link.ClickAsync(new());
+        Assert.EndsWith("/courses/OS101/M1/content", Url);
     }
 
     [Fact]

@@ -3,6 +3,7 @@ using ABLEWeb.Common.Enums;
 using ABLEWeb.Pages.NewsBuilder;
 using ABLEWeb.StandIn;
 using Blazored.Modal;
+using Telerik.Blazor.Components;
 
 namespace ABLEWeb.Tests;
 
@@ -93,6 +94,12 @@ public class NewsTests : AppTest
         await PickDateAsync(page, 1, end);
         Assert.Equal(earliest, page.FindAll("input.k-datetimepicker")[0].GetAttribute("value"));
         Assert.Equal(Expected(x => x <= end), Titles(page));
+
+        // A cleared end date (the picker reports null) ends the range at the latest date.
+        var endPicker = page.FindComponents<TelerikDateTimePicker<DateTime?>>()[1];
+        await endPicker.InvokeAsync(() => endPicker.Instance.ValueChanged.InvokeAsync(null));
+        Assert.Equal(latest, page.FindAll("input.k-datetimepicker")[1].GetAttribute("value"));
+        Assert.Equal(Expected(_ => true), Titles(page));
     }
 
     [Fact]

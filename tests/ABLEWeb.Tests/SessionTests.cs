@@ -1,3 +1,4 @@
+using System.Net;
 using System.Text.Json;
 using ABLEWeb.Common.Enums;
 using ABLEWeb.Exceptions;
@@ -10,8 +11,11 @@ using ABLEWeb.Shared;
 using ABLEWeb.Shared.Components;
 using ABLEWeb.StandIn;
 using Blazored.Modal;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Http;
 
 namespace ABLEWeb.Tests;
 
@@ -89,6 +93,25 @@ public class SessionTests : AppTest
 
         page.WaitForAssertion(() => Assert.Contains("An email has been sent to this address", page.Find("[role=dialog]").TextContent));
         Assert.Equal("alex@riverside.example", ApiStore.Str(Server.Data.Apis["ABLE3"].List("passwordResetRequests").Single(), "email"));
+    }
+
+    [Fact]
+    public async Task AnErrorPageInsteadOfTheApisErrorStillFailsWithItsStatus()
+    {
+        await using WebApplication errorPages = WebApplication.Create();
+        errorPages.Urls.Add("http://127.0.0.1:0");
+        errorPages.Run(http =>
+        {
+            http.Response.StatusCode = 500;
+            return http.Response.WriteAsync("<html><body>Internal Server Error</body></html>");
+        });
+        await errorPages.StartAsync();
+        Services.Configure<HttpClientFactoryOptions>("ABLE3", x => x.HttpClientActions.Add(client => client.BaseAddress = new Uri(errorPages.Urls.Single())));
+
+        var error = await Assert.ThrowsAsync<HttpResponseException>(() => Services.GetRequiredService<IAuthService>().LogInAsync(
+            new LoginAttemptDto { Email = "alex@riverside.example", Password = "Riverside1", ParentOrganisationCode = "RIVERSIDE" }, ABLEVersion.ABLE3));
+
+        Assert.Equal(HttpStatusCode.InternalServerError, error.StatusCode);
     }
 
     [Fact]

@@ -115,9 +115,11 @@ public class ShellTests : AppTest
             $"downloadFont(Quillbrook,{new Uri(Server.ABLE3, "fonts/quillbrook.woff2")},Italic,700)", "applyFontFamily(Quillbrook,main-layout-container)"], calls);
         Assert.Equal("Body", layout.Find("#content h1").TextContent);
 
+        // The menu's storage reads may still finish after the layout is gone.
         await DisposeComponentsAsync();
-        Assert.Equal(stylesheet, Browser.Calls.Last().Args[0]);
-        Assert.Equal("removeStylesheetFromHead", Browser.Calls.Last().Identifier);
+        var last = Browser.Calls.Last(x => !x.Identifier.Contains("Storage"));
+        Assert.Equal(stylesheet, last.Args[0]);
+        Assert.Equal("removeStylesheetFromHead", last.Identifier);
     }
 
     [Fact]

@@ -38,6 +38,11 @@ public class StoryTests : AppTest
         Assert.Equal("Chapter Two: The Request", chapters.FindAll(".story-card-title")[1].TextContent);
         chapters.FindAll(".story-card-title")[1].Click();
         chapters.WaitForAssertion(() => Assert.EndsWith("/stories/ST1?c=Chapter%20Two%3A%20The%20Request", Url));
+        // A card's Explore link opens its chapter, and its click stops there.
+        var explore = chapters.FindAll(".card-footer a")[0];
+        Assert.True(explore.HasAttribute("blazor:onclick:stoppropagation"));
+        explore.Click();
+        Assert.Contains("/stories/ST1?c=Chapter%20One", Url);
     }
 
     [Fact]

@@ -28,6 +28,8 @@ public class TestingTests : AppTest
 
         page.WaitForAssertion(() => Assert.Equal(new[] { "Safe and Sound Online", "Searching the Web" }, page.FindAll(".quiz-card-title").Select(x => x.TextContent)));
         page.WaitForAssertion(() => Assert.Contains("Quick quiz", page.Find(".privevio-carousel-container").TextContent));
+        // The card's "Take Quick Quiz" link stops its click there, so the card does not raise it again.
+        Assert.All(page.FindAll(".card-footer a"), x => Assert.True(x.HasAttribute("blazor:onclick:stoppropagation")));
         await page.FindAll(".quiz-card-title")[1].ParentElement!.ParentElement!.ClickAsync(new());
         Assert.EndsWith("/quickquizzes/R-SKILL1/M1", Url);
     }
@@ -92,10 +94,21 @@ public class TestingTests : AppTest
             ["userId"] = "u3-alex", ["courseGroup"] = "safety", ["courseCode"] = "R-SAFE1",
             ["progress"] = new JsonArray(new JsonObject { ["moduleCode"] = "M1", ["role"] = "Pupil", ["completedPages"] = new JsonArray(), ["completed"] = true }),
         });
+        // A carousel test of a course the page does not list (no digital test for a pupil).
+        Able3.List("carousels").Single(x => (string?)x["id"] == "DigitalTests-safety")["items"]!.AsArray().Add(new JsonObject
+        {
+            ["title"] = "Searching test", ["backgroundImageUrl"] = "/images/tile_placeholder.png", ["button"] = new JsonObject { ["title"] = "Search" },
+            ["metadata"] = new JsonObject { ["type"] = "DigitalTest", ["courseCode"] = "R-SKILL1", ["moduleCode"] = "M1" },
+        });
         page = RenderPage<DigitalTests>();
         await page.WaitForElement(".course-card-title").ClickAsync(new());
         Assert.Empty(page.FindAll(".padlock-icon"));
         Assert.EndsWith("/digitaltests/R-SAFE1/M1?retake=False", Url);
+
+        // It opens as the carousel opens it.
+        await page.FindAll(".k-carousel-page")[1].ClickAsync(new());
+        await page.Find(".privevio-carousel-button").ClickAsync(new());
+        Assert.EndsWith("/digitaltests/R-SKILL1/M1?retake=False", Url);
     }
 
     [Fact]

@@ -54,9 +54,15 @@ public class DigitalTests : ComponentBase
         {
             { CarouselItemType.DigitalTest, EventCallback.Factory.Create<CarouselItem>(this, async item =>
             {
-                // First throws if a carousel item names a course that is not in AllItems, for
-                // example one filtered out by group or lacking digital tests.
-                var course = AllItems!.First(x => x.Code == item.Metadata.CourseCode);
+                // A course that is not in AllItems, for example one filtered out by group or lacking
+                // digital tests, has no lock here: its test opens as the carousel opens it.
+                var course = AllItems!.FirstOrDefault(x => x.Code == item.Metadata.CourseCode);
+
+                if (course is null)
+                {
+                    NavigationManager.NavigateTo(DigitalTest.GetUrl(item.Metadata.CourseCode, false, item.Metadata.ModuleCode));
+                    return;
+                }
 
                 await HandleCourseClickAsync(course);
             }) }
@@ -171,9 +177,8 @@ public class DigitalTests : ComponentBase
         if (GroupKeyProvided())
         {
             var groups = await CourseService.GetCourseGroupsAsync(OrganisationCode, ABLEVersion);
-            // The group key is matched case-sensitively here but case-insensitively when filtering
-            // courses.
-            var group = groups.FirstOrDefault(x => x.GroupKey == GroupKey);
+            // The group key is matched ignoring case, as when filtering courses.
+            var group = groups.FirstOrDefault(x => x.GroupKey.Equals(GroupKey, StringComparison.OrdinalIgnoreCase));
 
             if (group is null)
             {

@@ -72,7 +72,7 @@ namespace ABLEWeb.Pages.MyCourses
             if(GroupKeyProvided())
             {
                 var courseGroups = await CourseService.GetCourseGroupsAsync(OrganisationCode, ABLEVersion);
-                var group = courseGroups.FirstOrDefault(x => x.GroupKey == GroupKey);
+                var group = courseGroups.FirstOrDefault(x => x.GroupKey.Equals(GroupKey, StringComparison.OrdinalIgnoreCase));
                 if(group is null)
                 {
                     // An unknown group key fails page initialisation rather than showing all

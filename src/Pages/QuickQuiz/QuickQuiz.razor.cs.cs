@@ -106,6 +106,7 @@ namespace ABLEWeb.Pages.QuickQuiz
             try
             {
                 DataFetchInProgress = true;
+                DataFetchErrorOccurred = false;
                 await FetchCourseDataAsync();
                 CreateViewModel();
             }

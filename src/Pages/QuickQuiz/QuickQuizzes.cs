@@ -73,15 +73,15 @@ namespace ABLEWeb.Pages.QuickQuiz
         }
 
         /// <summary>
-        /// Does nothing without a group key. An unknown key throws, and the match here uses == and
-        /// is case-sensitive.
+        /// Does nothing without a group key. An unknown key throws; the key matches ignoring case,
+        /// as when filtering courses.
         /// </summary>
         private async Task FetchGroupNameAsync()
         {
             if (GroupKeyProvided())
             {
                 var courseGroups = await CourseService.GetCourseGroupsAsync(OrganisationCode, ABLEVersion);
-                var courseGroup = courseGroups.FirstOrDefault(x => x.GroupKey == GroupKey);
+                var courseGroup = courseGroups.FirstOrDefault(x => x.GroupKey.Equals(GroupKey, StringComparison.OrdinalIgnoreCase));
 
                 if (courseGroup == null)
                 {
@@ -102,7 +102,7 @@ namespace ABLEWeb.Pages.QuickQuiz
             if (GroupKeyProvided())
             {
                 // Limit items to just the selected group.
-                Items = Items.Where(x => x.GroupKey.Equals(GroupKey, StringComparison.OrdinalIgnoreCase));
+                Items = Items?.Where(x => x.GroupKey.Equals(GroupKey, StringComparison.OrdinalIgnoreCase));
             }
         }
 

@@ -19,8 +19,8 @@ namespace ABLEWeb.Pages.Resources
         /// </summary>
         public Resource(string title, string link, string? image = null, uint order = 0)
         {
-            Title = !string.IsNullOrWhiteSpace(title) ? title : throw new NullEmptyWhiteSpaceException(title);
-            Link = !string.IsNullOrWhiteSpace(link) ? link : throw new NullEmptyWhiteSpaceException(link);
+            Title = !string.IsNullOrWhiteSpace(title) ? title : throw new NullEmptyWhiteSpaceException(nameof(title));
+            Link = !string.IsNullOrWhiteSpace(link) ? link : throw new NullEmptyWhiteSpaceException(nameof(link));
             Image = image;
             Order = order;
         }

@@ -63,9 +63,9 @@ namespace ABLEWeb.Pages.Stories
             }
             else
             {
-                // The title arrives URL-encoded in the query string, so it is decoded before being
-                // compared with chapter titles.
-                ChapterQueryParameter = WebUtility.UrlDecode(ChapterQueryParameter);
+                // The query parameter arrives decoded already; unescaping it again leaves a "+" in
+                // a title as it is.
+                ChapterQueryParameter = Uri.UnescapeDataString(ChapterQueryParameter);
 
                 // An unknown or stale title falls back to the first chapter instead of failing the
                 // page.

@@ -95,9 +95,9 @@ namespace ABLEWeb.Shared.Components
                 builder.OpenComponent<TelerikDateTimePicker<DateTime?>>(19);
                 builder.AddAttribute(20, "Value", CustomStartDate);
                 builder.AddAttribute(21, "ValueExpression", (Expression<Func<DateTime?>>)(() => CustomStartDate));
-                // date.Value assumes the picker never reports a cleared value; a null would throw
-                // here.
-                builder.AddAttribute(22, "ValueChanged", EventCallback.Factory.Create<DateTime?>(this, date => HandleCustomStartDateChangeAsync(date.Value)));
+                // A cleared picker reports null, which starts the range at the earliest date (and a
+                // cleared end ends it at the latest).
+                builder.AddAttribute(22, "ValueChanged", EventCallback.Factory.Create<DateTime?>(this, date => HandleCustomStartDateChangeAsync(date ?? EarliestPossibleCustomStartDate)));
                 builder.AddAttribute(23, "Min", EarliestPossibleCustomStartDate);
                 builder.AddAttribute(24, "Max", LatestPossibleCustomEndDate);
                 builder.CloseComponent();
@@ -109,7 +109,7 @@ namespace ABLEWeb.Shared.Components
                 builder.OpenComponent<TelerikDateTimePicker<DateTime?>>(28);
                 builder.AddAttribute(29, "Value", CustomEndDate);
                 builder.AddAttribute(30, "ValueExpression", (Expression<Func<DateTime?>>)(() => CustomEndDate));
-                builder.AddAttribute(31, "ValueChanged", EventCallback.Factory.Create<DateTime?>(this, date => HandleCustomEndDateChangeAsync(date.Value)));
+                builder.AddAttribute(31, "ValueChanged", EventCallback.Factory.Create<DateTime?>(this, date => HandleCustomEndDateChangeAsync(date ?? LatestPossibleCustomEndDate)));
                 builder.AddAttribute(32, "Min", EarliestPossibleCustomStartDate);
                 builder.AddAttribute(33, "Max", LatestPossibleCustomEndDate);
                 builder.CloseComponent();

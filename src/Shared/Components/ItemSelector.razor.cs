@@ -64,7 +64,8 @@ public class ItemSelector<T> : ComponentBase
             builder.OpenElement(8, "div");
             builder.AddAttribute(9, "class", "card flex-grow-1");
             // The whole card and the Explore link both raise the same click, so the item is
-            // reported whichever is clicked.
+            // reported whichever is clicked; the link's click stops at the link, so it is reported
+            // once.
             builder.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleClickAsync(item)));
             builder.AddAttribute(11, "style", "cursor: pointer");
 
@@ -120,6 +121,7 @@ public class ItemSelector<T> : ComponentBase
             builder.AddAttribute(43, "class", "float-end btn-link text-main");
             builder.AddAttribute(44, "style", "cursor: pointer");
             builder.AddAttribute(45, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleClickAsync(item)));
+            builder.AddEventStopPropagationAttribute(47, "onclick", true);
             builder.AddMarkupContent(46, "<span class=\"me-2\">Explore</span><i class=\"fa fa-chevron-right\"></i>");
             builder.CloseElement();
             builder.CloseElement();

@@ -92,6 +92,8 @@ namespace ABLEWeb.Pages.MyCourses.Components
                 builder.AddAttribute(43, "class", "float-end btn-link text-main");
                 builder.AddAttribute(44, "style", "cursor: pointer");
                 builder.AddAttribute(45, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
+                // The link's click stops here, so the card's own click does not raise OnClick again.
+                builder.AddEventStopPropagationAttribute(56, "onclick", true);
                 builder.AddMarkupContent(46, "<i class=\"fa fa-chevron-right\"></i>");
                 builder.CloseElement();
                 builder.CloseElement();
@@ -107,6 +109,7 @@ namespace ABLEWeb.Pages.MyCourses.Components
                 builder.AddAttribute(52, "class", "float-end btn-link text-main");
                 builder.AddAttribute(53, "style", "cursor: pointer");
                 builder.AddAttribute(54, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
+                builder.AddEventStopPropagationAttribute(57, "onclick", true);
                 builder.AddMarkupContent(55, "Open <i class=\"fa fa-chevron-right\"></i>");
                 builder.CloseElement();
                 builder.CloseElement();

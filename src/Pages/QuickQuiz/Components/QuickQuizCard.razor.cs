@@ -109,6 +109,8 @@ public class QuickQuizCard : ComponentBase
         builder.OpenElement(45, "a");
         builder.AddAttribute(46, "class", "float-end btn-link text-main interactive");
         builder.AddAttribute(47, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
+        // The link's click stops here, so the card's own click does not raise OnClick again.
+        builder.AddEventStopPropagationAttribute(50, "onclick", true);
         builder.AddAttribute(48, CssScope);
         builder.AddMarkupContent(49, "\n                            Take Quick Quiz\n                            <i class=\"fa fa-chevron-right ms-1\" b-2wp0pqdwav></i>");
         builder.CloseElement();

@@ -95,6 +95,8 @@ namespace ABLEWeb.Pages.Stories.Components
             builder.OpenElement(45, "a");
             builder.AddAttribute(46, "class", "float-end btn-link text-main interactive");
             builder.AddAttribute(47, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
+            // The link's click stops here, so the card's own click does not raise OnClick again.
+            builder.AddEventStopPropagationAttribute(50, "onclick", true);
             builder.AddAttribute(48, ScopeAttribute);
             builder.AddMarkupContent(49, "\n                            Explore\n                            <i class=\"fa fa-chevron-right ms-1\" b-8d30z2a67x></i>");
             builder.CloseElement();
