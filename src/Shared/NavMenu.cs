@@ -320,8 +320,8 @@ namespace ABLEWeb.Shared
             getTasks.Add(getUserDisplayName);
             try
             {
-                // If any task fails, the catch below skips every assignment that follows, so all
-                // fields keep their earlier values.
+                // If any task fails, the catch below skips every assignment that follows and clears
+                // the organisation fields, so no earlier organisation's values stay.
                 await Task.WhenAll(getTasks);
 
                 if(getViewableDirectoriesTypes != null)
@@ -349,7 +349,8 @@ namespace ABLEWeb.Shared
             }
             catch
             {
-                // Ignore, do nothing, which means use default UI state.
+                // Ignore, and use the default UI state.
+                OrganisationName = OrganisationLogoUri = OrganisationTeachHubUri = null;
             }
         }
 
@@ -358,8 +359,8 @@ namespace ABLEWeb.Shared
             try
             {
                 var getCourses = await CourseService.GetCoursesAsync(OrganisationCode, CurrentABLEVersion.Value);
-                // If UserRole is null, this throws and lands in the catch, leaving every
-                // availability flag false.
+                // If UserRole is null, this throws and lands in the catch, which clears every
+                // availability flag.
                 CoursesAvailable = getCourses.Any(x => x.HasContentAvailable(UserRole.Name));
                 // Tests and quizzes are checked only when some course has content.
                 DigitalTestsAvailable = CoursesAvailable && getCourses.Any(x => x.HasTestsAvailable(CourseTestType.Digital, UserRole.Name));
@@ -367,7 +368,8 @@ namespace ABLEWeb.Shared
             }
             catch
             {
-                // Ignore, do nothing, which means use default UI state.
+                // Ignore, and use the default UI state.
+                CoursesAvailable = DigitalTestsAvailable = QuickQuizzesAvailable = false;
             }
 
         }
