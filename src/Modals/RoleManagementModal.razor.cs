@@ -48,7 +48,7 @@ namespace ABLEWeb.Modals
 
         #endregion
 
-        #region Users Interface Controls
+        #region User Interface Controls
 
             private readonly OrganisationManagementDto AddRoleViewModel;
 

@@ -157,9 +157,9 @@ public class ResetPassword : SplashPageWithDomainSelector<BeginResetPasswordDto>
                 // The organisation whose Code equals the selected code supplies ABLEVersion, which
                 // decides which service version receives the reset request.
                 var organisation = Organisations.First(x => x.Code == ViewModel.ParentOrganisationCode);
-                var organisationType = organisation.ABLEVersion;
+                var ableVersion = organisation.ABLEVersion;
 
-                await AuthService.BeginResetPasswordAsync(ViewModel, organisationType);
+                await AuthService.BeginResetPasswordAsync(ViewModel, ableVersion);
 
                 beginResetSuccessful = true;
             }

@@ -62,7 +62,7 @@ namespace ABLEWeb.Services
         /// <summary>
         /// Takes the same filters as GetDirectoryAsync, but here the role value is sent unencoded.
         /// </summary>
-        public async Task<DirectoryStyling?> GetDirectoryStylingAsync(string organisationCode, DirectoryType? directoryType, string? roleId, ABLEVersion ableVersion, string? parentCode = null, CancellationToken cancellationToken = default)
+        public async Task<DirectoryStyling?> GetDirectoryStylingAsync(string organisationCode, DirectoryType? directoryType, string? roleName, ABLEVersion ableVersion, string? parentCode = null, CancellationToken cancellationToken = default)
         {
             if (string.IsNullOrWhiteSpace(organisationCode))
             {
@@ -81,9 +81,9 @@ namespace ABLEWeb.Services
                 queryParameters.Add($"parentCode={parentCode}");
             }
 
-            if (!string.IsNullOrWhiteSpace(roleId))
+            if (!string.IsNullOrWhiteSpace(roleName))
             {
-                queryParameters.Add($"roleId={roleId}");
+                queryParameters.Add($"roleId={roleName}");
             }
 
             string queryString = queryParameters.Any() ? $"?{string.Join('&', queryParameters)}" : string.Empty;

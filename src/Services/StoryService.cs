@@ -48,11 +48,11 @@ namespace ABLEWeb.Services
             if (cancellationToken.IsCancellationRequested)
                 return false;
 
-            string intString = await response.Content.ReadAsStringAsync();
+            string responseBody = await response.Content.ReadAsStringAsync();
 
             // The body must read "True" or "False" in any casing, or Convert.ToBoolean throws
             // FormatException.
-            return !cancellationToken.IsCancellationRequested && Convert.ToBoolean(intString);
+            return !cancellationToken.IsCancellationRequested && Convert.ToBoolean(responseBody);
         }
 
         /// <summary>

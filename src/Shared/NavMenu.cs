@@ -358,13 +358,13 @@ namespace ABLEWeb.Shared
         {
             try
             {
-                var getCourses = await CourseService.GetCoursesAsync(OrganisationCode, CurrentABLEVersion.Value);
+                var courses = await CourseService.GetCoursesAsync(OrganisationCode, CurrentABLEVersion.Value);
                 // If UserRole is null, this throws and lands in the catch, which clears every
                 // availability flag.
-                CoursesAvailable = getCourses.Any(x => x.HasContentAvailable(UserRole.Name));
+                CoursesAvailable = courses.Any(x => x.HasContentAvailable(UserRole.Name));
                 // Tests and quizzes are checked only when some course has content.
-                DigitalTestsAvailable = CoursesAvailable && getCourses.Any(x => x.HasTestsAvailable(CourseTestType.Digital, UserRole.Name));
-                QuickQuizzesAvailable = CoursesAvailable && getCourses.Any(x => x.HasTestsAvailable(CourseTestType.Confidence, UserRole.Name));
+                DigitalTestsAvailable = CoursesAvailable && courses.Any(x => x.HasTestsAvailable(CourseTestType.Digital, UserRole.Name));
+                QuickQuizzesAvailable = CoursesAvailable && courses.Any(x => x.HasTestsAvailable(CourseTestType.Confidence, UserRole.Name));
             }
             catch
             {
@@ -378,10 +378,10 @@ namespace ABLEWeb.Shared
 
         // Font size is relative to the number of characters. The fonts are set to a maximum of 100% otherwise they will become
         // larger than the parent elements which are using more appropriately sized relative font sizes.
-        private string GetFontSizeStyleRelativeToCharacterCount(string sequence)
+        private string GetFontSizeStyleRelativeToCharacterCount(string text)
         {
             // Example: 25 characters gives 80%, 31 gives 75%, and 20 or fewer gives 100%.
-            int fontSizeRelativeToParent = sequence.Length > 30 ? 75 : sequence.Length > 20 ? 80 : 100;
+            int fontSizeRelativeToParent = text.Length > 30 ? 75 : text.Length > 20 ? 80 : 100;
             return $"font-size: {fontSizeRelativeToParent}%";
         }
 

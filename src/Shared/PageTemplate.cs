@@ -195,7 +195,7 @@ public class PageTemplate : ComponentBase
         UserOrganisationListItem profile = await OrganisationService.GetCurrentOrganisationAndRoleAsync();
         // With no current organisation profile, the organisation code comes from the claim.
         // ShowBellIcon then stays false, because it needs a profile.
-        string domainParentOrganisationCode = profile is null
+        string organisationCode = profile is null
             ? await AuthService.GetClaimAsync<string>(x => x.DomainParentOrganisationCode)
             : profile.OrganisationCode;
         // Only the lists for the user's own version are checked. For example,
@@ -203,7 +203,7 @@ public class PageTemplate : ComponentBase
         switch (ABLEVersion)
         {
             case ABLEVersion.ABLE3:
-                var features = await FeatureService.GetABLE3OrganisationFeaturesAsync(domainParentOrganisationCode);
+                var features = await FeatureService.GetABLE3OrganisationFeaturesAsync(organisationCode);
                 // A null or empty list leaves FeaturesAvailable at true.
                 if (RequiredABLE3Features.IsNotNullAndHasAny())
                 {
@@ -221,7 +221,7 @@ public class PageTemplate : ComponentBase
                     features.Contains(Enums.ABLE3Feature.PushNotifications);
                 break;
             case ABLEVersion.ABLE4:
-                var able4Features = await FeatureService.GetABLE4OrganisationFeaturesAsync(domainParentOrganisationCode);
+                var able4Features = await FeatureService.GetABLE4OrganisationFeaturesAsync(organisationCode);
                 if (RequiredABLE4Features.IsNotNullAndHasAny())
                 {
                     FeaturesAvailable = RequiredABLE4FeaturesMatchPattern == PageTemplateFeatureMatchPattern.All

@@ -70,9 +70,9 @@ public class DirectorySelector: FeaturePage
         var currentOrganisationCode = currentOrg.OrganisationCode;
         string parentOrganisationCode = await AuthService.GetClaimAsync<string>(x => x.DomainParentOrganisationCode);
         var userProfile = await OrganisationService.GetCurrentOrganisationAndRoleAsync();
-        ABLEVersion aBLEVersion = await AuthService.GetABLEVersionAsync();
-        CurrentOrganisationCountry = await OrganisationService.GetCountryAsync(currentOrganisationCode, aBLEVersion);
-        ViewableDirectoriesTypes = await DirectoryService.GetViewableDirectoriesByRoleIdAsync(currentOrganisationCode, userProfile.Role.Id, aBLEVersion, parentOrganisationCode);
+        ABLEVersion ableVersion = await AuthService.GetABLEVersionAsync();
+        CurrentOrganisationCountry = await OrganisationService.GetCountryAsync(currentOrganisationCode, ableVersion);
+        ViewableDirectoriesTypes = await DirectoryService.GetViewableDirectoriesByRoleIdAsync(currentOrganisationCode, userProfile.Role.Id, ableVersion, parentOrganisationCode);
 
         // Rebuilt on every initialization so cards never pile up. With no matching keys the list
         // stays empty and no redirect happens.

@@ -130,9 +130,9 @@ public class OnlineSafetyNews : ComponentBase
         {
             FetchingItems = true;
 
-            var aBLEVersion = await AuthService.GetABLEVersionAsync();
+            var ableVersion = await AuthService.GetABLEVersionAsync();
 
-            var feeds = await FeedsService.GetConsolidatedFeedAsync(OrganisationCode, Role.Name, aBLEVersion);
+            var feeds = await FeedsService.GetConsolidatedFeedAsync(OrganisationCode, Role.Name, ableVersion);
             Items = feeds?.OrderByDescending(x => x.PubDate);
 
             ItemsFetchFailed = false;

@@ -72,7 +72,7 @@ namespace ABLEWeb.Pages.QuickQuiz
 
         #endregion
         
-        #region required overriden methods
+        #region required overridden methods
 
         protected override async Task OnInitializedAsync()
         {

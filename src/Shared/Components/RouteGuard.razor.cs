@@ -25,15 +25,15 @@ namespace ABLEWeb.Shared.Components
 		private bool Assessing;
 
 
-		protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+		protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
 		{
 			// While a decision is pending nothing is rendered at all, not even the layout.
 			if (!Assessing)
 			{
-				__builder.OpenComponent<RouteView>(0);
-				__builder.AddAttribute(1, "RouteData", RouteData);
-				__builder.AddAttribute(2, "DefaultLayout", typeof(MainLayout));
-				__builder.CloseComponent();
+				builder.OpenComponent<RouteView>(0);
+				builder.AddAttribute(1, "RouteData", RouteData);
+				builder.AddAttribute(2, "DefaultLayout", typeof(MainLayout));
+				builder.CloseComponent();
 			}
 		}
 

@@ -11,12 +11,12 @@ namespace ABLEWeb.Shared.Components
 		public string Class { get; set; }
 
 
-		protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+		protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
 		{
-			__builder.OpenElement(0, "img");
-			__builder.AddAttribute(1, "src", "images/shield-spinner.gif");
-			__builder.AddAttribute(2, "class", Class);
-			__builder.CloseElement();
+			builder.OpenElement(0, "img");
+			builder.AddAttribute(1, "src", "images/shield-spinner.gif");
+			builder.AddAttribute(2, "class", Class);
+			builder.CloseElement();
 		}
 
 		protected override void OnParametersSet()

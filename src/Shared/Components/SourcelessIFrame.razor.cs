@@ -24,13 +24,13 @@ namespace ABLEWeb.Shared.Components
 		private string CurrentContentUrl;
 
 
-		protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+		protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
 		{
-			__builder.OpenElement(0, "iframe");
-			__builder.AddAttribute(1, "id", Id);
-			__builder.AddAttribute(2, "src", "about:blank");
-			__builder.AddMultipleAttributes(3, AdditionalAttributes);
-			__builder.CloseElement();
+			builder.OpenElement(0, "iframe");
+			builder.AddAttribute(1, "id", Id);
+			builder.AddAttribute(2, "src", "about:blank");
+			builder.AddMultipleAttributes(3, AdditionalAttributes);
+			builder.CloseElement();
 		}
 
 		protected override void OnParametersSet()

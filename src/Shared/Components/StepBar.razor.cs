@@ -28,24 +28,24 @@ public class StepBar : ComponentBase
 		ValidateCurrentStep();
 	}
 
-	protected override void BuildRenderTree(RenderTreeBuilder __builder)
+	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{
-		__builder.OpenComponent<Telerik.Blazor.Components.TelerikStepper>(0);
-		__builder.AddAttribute(1, "Value", CurrentStep);
-		__builder.AddAttribute(2, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<int>(this, HandleStepChangedAsync));
-		__builder.AddAttribute(3, "Linear", true);
-		__builder.AddAttribute(4, "StepperSteps", (RenderFragment)(__builder2 =>
+		builder.OpenComponent<Telerik.Blazor.Components.TelerikStepper>(0);
+		builder.AddAttribute(1, "Value", CurrentStep);
+		builder.AddAttribute(2, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<int>(this, HandleStepChangedAsync));
+		builder.AddAttribute(3, "Linear", true);
+		builder.AddAttribute(4, "StepperSteps", (RenderFragment)(stepsBuilder =>
 		{
 			// Every step shares one sequence number, which is valid because each loop pass adds
 			// the same component shape.
 			for (int i = 0; i < TotalSteps; i++)
 			{
-				__builder2.OpenComponent<Telerik.Blazor.Components.StepperStep>(5);
-				__builder2.AddAttribute(6, "Disabled", true);
-				__builder2.CloseComponent();
+				stepsBuilder.OpenComponent<Telerik.Blazor.Components.StepperStep>(5);
+				stepsBuilder.AddAttribute(6, "Disabled", true);
+				stepsBuilder.CloseComponent();
 			}
 		}));
-		__builder.CloseComponent();
+		builder.CloseComponent();
 	}
 
 	/// <summary>
