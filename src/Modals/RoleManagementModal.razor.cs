@@ -166,7 +166,7 @@ namespace ABLEWeb.Modals
                 // reads "-Digit PIN code" and no maxlength is set.
                 builder.AddAttribute(17, "placeholder", LoginCodeFieldMaxLength + "-Digit PIN code");
                 builder.AddAttribute(18, "class", "textboxCSS");
-                builder.AddAttribute(19, "maxlength", (object)LoginCodeFieldMaxLength);
+                builder.AddAttribute(19, "maxlength", LoginCodeFieldMaxLength);
                 builder.AddAttribute(20, "type", "text");
                 builder.AddAttribute(21, "value", AddRoleViewModel.PinCode);
                 builder.AddAttribute(22, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, x => HandleLoginCodeChanged(x.Value.ToString())));
@@ -259,8 +259,7 @@ namespace ABLEWeb.Modals
         {
             try
             {
-                var abelVersion = await AuthService.GetABLEVersionAsync();
-                ABLEVersion = abelVersion;
+                ABLEVersion = await AuthService.GetABLEVersionAsync();
 
                 if (ShowRoleSwitcher)
                 {
@@ -387,16 +386,14 @@ namespace ABLEWeb.Modals
         private async Task FetchParentOrganisationAsync()
         {
             var organisationCode = await AuthService.GetClaimAsync<string>(x => x.DomainParentOrganisationCode);
-            var organisation = await OrganisationService.GetOrganisationAsync(organisationCode, ABLEVersion);
-
-            ParentOrganisation = organisation;
+            ParentOrganisation = await OrganisationService.GetOrganisationAsync(organisationCode, ABLEVersion);
         }
 
         private async Task FetchChildOrganisationsAsync()
         {
             var childOrganisations = new List<ChildOrganisationIdentifiers>();
-            // Standalone organisations have child organisations and service points excluded from
-            // the lookup.
+            // Standalone organisations leave the parent organisation itself and authority
+            // organisations out of the lookup.
             var standalone = await OrganisationService.StandaloneOrganisationAsync(ParentOrganisation.Code, ABLEVersion);
             var children = await OrganisationService.GetChildOrganisationIdentifiersAsync(ParentOrganisation.Code
                                                                                           , includeParentOrganisation: !standalone

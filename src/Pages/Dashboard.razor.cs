@@ -59,7 +59,7 @@ namespace ABLEWeb.Pages
             if (CarouselData is not null && CarouselData.Items.IsNotNullAndHasAny())
             {
                 builder.OpenComponent<Carousel>(4);
-                builder.AddAttribute(5, "Data", (IEnumerable<CarouselItem>)CarouselData.Items);
+                builder.AddAttribute(5, "Data", CarouselData.Items);
                 builder.CloseComponent();
             }
 
@@ -311,8 +311,7 @@ namespace ABLEWeb.Pages
 
         private async Task PullCarouselAsync()
         {
-            var data = await LayoutService.GetCarouselAsync(Profile.OrganisationCode, "Home", Profile.Role.Id, ABLEVersion);
-            CarouselData = data;
+            CarouselData = await LayoutService.GetCarouselAsync(Profile.OrganisationCode, "Home", Profile.Role.Id, ABLEVersion);
         }
     }
 }

@@ -69,14 +69,14 @@ public class ResetPassword : SplashPageWithDomainSelector<BeginResetPasswordDto>
                     formBuilder.AddAttribute(22, "class", "col text-start form-group");
                     formBuilder.AddMarkupContent(23, "<label class=\"form-group\">Select your app</label>\n                                ");
                     formBuilder.OpenComponent<OrganisationSearch>(24);
-                    formBuilder.AddAttribute(25, "Organisations", (IEnumerable<OrganisationSearchItem>)Organisations);
+                    formBuilder.AddAttribute(25, "Organisations", Organisations);
                     formBuilder.AddAttribute(26, "Value", ViewModel.ParentOrganisationCode);
                     // ValueExpression ties the selector to ParentOrganisationCode, so the
                     // ValidationMessage below reports errors for that field.
                     formBuilder.AddAttribute(27, "ValueExpression", (Expression<Func<string>>)(() => ViewModel.ParentOrganisationCode));
                     // A selection goes through SelectDomainAsync instead of writing
                     // ViewModel.ParentOrganisationCode directly.
-                    formBuilder.AddAttribute(28, "ValueChanged", EventCallback.Factory.Create<string>(this, new Func<string, Task>(SelectDomainAsync)));
+                    formBuilder.AddAttribute(28, "ValueChanged", EventCallback.Factory.Create<string>(this, SelectDomainAsync));
                     formBuilder.AddAttribute(29, "Styling", "textboxCSS");
                     formBuilder.AddAttribute(30, "Placeholder", "e.g. Example Organisation");
                     formBuilder.CloseComponent();

@@ -44,11 +44,10 @@ namespace ABLEWeb.Services
             // The version is part of the key, so cached ABLE 3 and ABLE 4 feature lists for one
             // organisation do not collide. For example, the key might be "features-ABLE3-ORG1".
             string browserStorageKey = $"features-{ABLEVersion.ABLE3}-{organisationCode}";
-            ValueTask<bool> doesBrowserStorageKeyExist = SessionStorageService.ContainKeyAsync(browserStorageKey);
 
             // A cache hit returns before the sign-in check, so cached features are served even
             // without tokens for the rest of the session.
-            if (await doesBrowserStorageKeyExist)
+            if (await SessionStorageService.ContainKeyAsync(browserStorageKey))
             {
                 return await SessionStorageService.GetItemAsync<IEnumerable<ABLE3Feature>>(browserStorageKey);
             }
@@ -89,9 +88,8 @@ namespace ABLEWeb.Services
         public async Task<IEnumerable<ABLE4Feature>?> GetABLE4OrganisationFeaturesAsync(string organisationCode, CancellationToken cancellationToken = default)
         {
             string browserStorageKey = $"features-{ABLEVersion.ABLE4}-{organisationCode}";
-            ValueTask<bool> doesBrowserStorageKeyExist = SessionStorageService.ContainKeyAsync(browserStorageKey);
 
-            if (await doesBrowserStorageKeyExist)
+            if (await SessionStorageService.ContainKeyAsync(browserStorageKey))
             {
                 return await SessionStorageService.GetItemAsync<IEnumerable<ABLE4Feature>>(browserStorageKey);
             }

@@ -30,13 +30,12 @@ public partial class ABLE3NavMenuItems : FeatureNavMenuItems
         {
             var features = await FeatureService.GetABLE3OrganisationFeaturesAsync(UserProfile.OrganisationCode);
 
-            var viewableDirectoriesTypes = await DirectoryService.GetViewableDirectoriesByRoleIdAsync(
+            ViewableDirectoriesTypes = await DirectoryService.GetViewableDirectoriesByRoleIdAsync(
                 UserProfile.OrganisationCode, 
                 UserProfile.Role.Id,
-                default(ABLEVersion),
+                ABLEVersion.ABLE3,
                 UserProfile.OrganisationCode
             );
-            ViewableDirectoriesTypes = viewableDirectoriesTypes;
 
             HasLatestNews = features.Contains(ABLE3Feature.News);
 

@@ -43,8 +43,7 @@ public abstract class FeatureNavMenuItems : ComponentBase, IDisposable
         // triggers, so the profile fetch runs after render rather than in the handler.
         if (firstRender || UserProfileChanged)
         {
-            var userProfile = await OrganisationService.GetCurrentOrganisationAndRoleAsync();
-            UserProfile = userProfile;
+            UserProfile = await OrganisationService.GetCurrentOrganisationAndRoleAsync();
             
             await FetchFeatureSettingsAsync();
 

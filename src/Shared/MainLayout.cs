@@ -59,10 +59,8 @@ public class MainLayout : LayoutComponentBase, IAsyncDisposable
         // URL and font lookup depend on them.
         if (firstRender)
         {
-            var ableVersion = await AuthService.GetABLEVersionAsync();
-            ABLEVersion = ableVersion;
-            string organisationCode = await AuthService.GetClaimAsync<string>(x => x.DomainParentOrganisationCode);
-            OrganisationCode = organisationCode;
+            ABLEVersion = await AuthService.GetABLEVersionAsync();
+            OrganisationCode = await AuthService.GetClaimAsync<string>(x => x.DomainParentOrganisationCode);
             StylesheetModule = await JsHelperService.GetModuleAsync("./js/modules/stylesheet-injection.js");
             FontModule = await JsHelperService.GetModuleAsync("./js/modules/font-injection.js");
             FetchOrganisationStylesheetUrl();

@@ -147,8 +147,7 @@ public class PageTemplate : ComponentBase
         try
         {
             DomainConfiguration = await AzureFunctionsService.GetDomainConfigurationAsync();
-            var ableVersion = await AuthService.GetABLEVersionAsync();
-            ABLEVersion = ableVersion;
+            ABLEVersion = await AuthService.GetABLEVersionAsync();
 
             // The version gate runs first. An unsupported version skips the organisation and
             // feature service calls.

@@ -25,8 +25,7 @@ public partial class Certificates : ComponentBase
 
     private async Task InitializeViewAsync()
     {
-        UserOrganisationListItem profile = await OrganisationService.GetCurrentOrganisationAndRoleAsync();
-        Profile = profile;
+        Profile = await OrganisationService.GetCurrentOrganisationAndRoleAsync();
 
         // We need to fetch AFTER we have received the profile.
         await FetchResultsAsync();
@@ -37,8 +36,7 @@ public partial class Certificates : ComponentBase
 
     private async Task FetchResultsAsync()
     {
-        IEnumerable<DigitalTestResult> results = await CourseService.GetDigitalTestResultsAsync(Profile!.OrganisationCode, Profile!.Role.Name);
-        Results = results;
+        Results = await CourseService.GetDigitalTestResultsAsync(Profile!.OrganisationCode, Profile!.Role.Name);
     }
 
     private void HandleSortChanged(ChangeEventArgs eventArgs)

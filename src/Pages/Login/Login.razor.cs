@@ -81,7 +81,7 @@ public class Login : SplashPageWithDomainSelector<LoginAttemptDto>
             builder.AddAttribute(5, "class", "col form-group text-start");
             builder.AddMarkupContent(6, "<label class=\"form-group\">Select your app</label>");
             builder.OpenComponent<OrganisationSearch>(7);
-            builder.AddAttribute(8, "Organisations", (IEnumerable<OrganisationSearchItem>)Organisations);
+            builder.AddAttribute(8, "Organisations", Organisations);
             builder.AddAttribute(9, "Value", ViewModel.ParentOrganisationCode);
             builder.AddAttribute(10, "ValueExpression", (Expression<Func<string>>)(() => ViewModel.ParentOrganisationCode));
             builder.AddAttribute(11, "ValueChanged", EventCallback.Factory.Create<string>(this, SelectDomainAsync));

@@ -41,9 +41,7 @@ namespace ABLEWeb.Pages.NewsBuilder
             ABLEVersion ableVersion = await AuthService.GetABLEVersionAsync();
 
             // Call Service methods
-            Models.NewsArticle article = await NewsArticleService.GetNewsArticleAsync(ArticleId, ableVersion);
-
-            Article = article;
+            Article = await NewsArticleService.GetNewsArticleAsync(ArticleId, ableVersion);
         }
 
         #region Injections

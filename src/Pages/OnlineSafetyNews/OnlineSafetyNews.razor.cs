@@ -118,8 +118,7 @@ public class OnlineSafetyNews : ComponentBase
 
         Role = organisationAndRole.Role;
 
-        var domainParentOrganisationCode = await AuthService.GetClaimAsync<string>(x => x.DomainParentOrganisationCode);
-        OrganisationCode = domainParentOrganisationCode;
+        OrganisationCode = await AuthService.GetClaimAsync<string>(x => x.DomainParentOrganisationCode);
 
         await FetchItemsAsync();
     }

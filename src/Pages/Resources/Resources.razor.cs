@@ -89,25 +89,19 @@ namespace ABLEWeb.Pages.Resources
             }
 
             // Set the default features.
-            Resource website;
             if (!string.IsNullOrWhiteSpace(Organisation.WebsiteUrl))
             {
-                website = new Resource("Website", Organisation.WebsiteUrl, image: "website.png");
-                Items.Add(website);
+                Items.Add(new Resource("Website", Organisation.WebsiteUrl, image: "website.png"));
             }
 
-            Resource policies;
             if (!string.IsNullOrWhiteSpace(Organisation.PoliciesUrl))
             {
-                policies = new Resource("Policies", Organisation.PoliciesUrl, image: "policies.png");
-                Items.Add(policies);
+                Items.Add(new Resource("Policies", Organisation.PoliciesUrl, image: "policies.png"));
             }
 
-            Resource calendar;
             if (!string.IsNullOrWhiteSpace(Organisation.CalendarUrl))
             {
-                calendar = new Resource("Calendar", Organisation.CalendarUrl, image: "calendar.png");
-                Items.Add(calendar);
+                Items.Add(new Resource("Calendar", Organisation.CalendarUrl, image: "calendar.png"));
             }
 
             // The Teach Hub URL comes from the parent organisation, not the current one. The

@@ -50,16 +50,14 @@ public partial class Surveys : FeaturePage
 
     private async Task FetchSurveysAsync()
     {
-        IEnumerable<Survey> results = await SurveyService.GetSurveysAsync(Profile!.OrganisationCode, ABLEVersion, Profile!.Role.Name);
-        Results = results;
+        Results = await SurveyService.GetSurveysAsync(Profile!.OrganisationCode, ABLEVersion, Profile!.Role.Name);
     }
 
     private async Task FetchImageAsync()
     {
         try
         {
-            string image = await LayoutService.GetImageUrlAsync(Profile!.OrganisationCode, "surveys", ABLEVersion);
-            Image = image;
+            Image = await LayoutService.GetImageUrlAsync(Profile!.OrganisationCode, "surveys", ABLEVersion);
         }
         catch
         {
