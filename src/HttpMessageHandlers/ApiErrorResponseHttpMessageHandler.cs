@@ -28,7 +28,7 @@ namespace ABLEWeb.HttpMessageHandlers
             // A 401 from the refresh endpoint itself is not retried, so a failed refresh cannot
             // start another refresh.
             if (!cancellationToken.IsCancellationRequested
-                && !request.RequestUri.AbsolutePath.Equals("/api/login/refresh", StringComparison.OrdinalIgnoreCase)
+                && !request.RequestUri.AbsolutePath.Equals(HttpClientMetadata.WebApi.RefreshTokens.EndpointPath, StringComparison.OrdinalIgnoreCase)
                 && response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 response = await RefreshUserSessionAsync(request, response, cancellationToken);

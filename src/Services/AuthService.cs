@@ -48,7 +48,7 @@ public class AuthService : IAuthService {
         string? id = cancellationToken.IsCancellationRequested ? default : await this.GetClaimAsync(x => x.Id, cancellationToken);
 
         string clientName = HttpClientMetadata.WebApi.GetName(ableVersion);
-        HttpClient? httpClient = cancellationToken.IsCancellationRequested ? null : HttpClientFactory.CreateAuthenticatedClient(clientName, "Bearer", authTokens.AccessToken);
+        HttpClient? httpClient = cancellationToken.IsCancellationRequested ? null : HttpClientFactory.CreateAuthenticatedClient(clientName, HttpClientMetadata.WebApi.AuthorizationScheme, authTokens.AccessToken);
         HttpResponseMessage response = cancellationToken.IsCancellationRequested ? default! : await httpClient!.DeleteAsync($"appuser/deleteappuser/{id}");
 
         if (cancellationToken.IsCancellationRequested is false) {
@@ -148,28 +148,28 @@ public class AuthService : IAuthService {
         ABLEVersion ableVersion = cancellationToken.IsCancellationRequested ? default : await GetABLEVersionAsync(cancellationToken);
 
         string clientName = HttpClientMetadata.WebApi.GetName(ableVersion);
-        HttpClient httpClient = cancellationToken.IsCancellationRequested ? null! : HttpClientFactory.CreateAuthenticatedClient(clientName!, "Bearer", currentTokens.AccessToken);
+        HttpClient httpClient = cancellationToken.IsCancellationRequested ? null! : HttpClientFactory.CreateAuthenticatedClient(clientName!, HttpClientMetadata.WebApi.AuthorizationScheme, currentTokens.AccessToken);
 
         string apiKey = await FunctionsService.GetAppUsersApiKeyAsync(ableVersion);
         // The leading slash is trimmed so the path resolves relative to the client's base address
         // instead of the host root.
-        string uri = $"/api/login/refresh".TrimStart('/');
+        string uri = HttpClientMetadata.WebApi.RefreshTokens.EndpointPath.TrimStart('/');
 
         var request = cancellationToken.IsCancellationRequested ? null : new HttpRequestMessage(HttpMethod.Get, $"{uri}?apiKey={apiKey}");
         if (cancellationToken.IsCancellationRequested is false) {
             // The refresh token travels in a header, while the current access token goes as the
             // bearer credential.
-            request!.Headers.Add("X-Refresh-Token", currentTokens.RefreshToken);
+            request!.Headers.Add(HttpClientMetadata.WebApi.RefreshTokens.TokenHeader, currentTokens.RefreshToken);
         }
 
         HttpResponseMessage response = cancellationToken.IsCancellationRequested ? null! : await httpClient!.SendAsync(request!, cancellationToken)!;
         if (cancellationToken.IsCancellationRequested is false) {
             // The new tokens come back in the X-Refresh-Token and Authorization response headers;
             // First throws if either is absent. The browser gives custom header names in lower case.
-            string newRefreshToken = response.Headers.First(x => x.Key.Equals("X-Refresh-Token", StringComparison.OrdinalIgnoreCase)).Value.First();
+            string newRefreshToken = response.Headers.First(x => x.Key.Equals(HttpClientMetadata.WebApi.RefreshTokens.TokenHeader, StringComparison.OrdinalIgnoreCase)).Value.First();
             // The "Bearer" scheme word is removed without regard to case; any space after it stays
             // in the stored token.
-            string newAccessToken = response.Headers.First(x => x.Key == "Authorization").Value.First().Replace("Bearer", string.Empty, StringComparison.OrdinalIgnoreCase);
+            string newAccessToken = response.Headers.First(x => x.Key == "Authorization").Value.First().Replace(HttpClientMetadata.WebApi.AuthorizationScheme, string.Empty, StringComparison.OrdinalIgnoreCase);
 
             // Only the tokens are replaced; the stored version and user claims are left as they
             // were.

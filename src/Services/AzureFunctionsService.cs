@@ -34,7 +34,7 @@ public class AzureFunctionsService : IAzureFunctionsService {
             return await SessionStorageService.GetItemAsync<DomainConfigurationProfile>(storageKey)!;
         }
 
-        DomainConfigurationProfile configuration = await HttpClientFactory.CreateClient("AzureFunctions").GetFromJsonAsync<DomainConfigurationProfile>($"configuration/domains?domain={domain}")!;
+        DomainConfigurationProfile configuration = await HttpClientFactory.CreateClient(HttpClientMetadata.AzureFunctions.Name).GetFromJsonAsync<DomainConfigurationProfile>($"configuration/domains?domain={domain}")!;
         await SessionStorageService.SetItemAsync(storageKey, configuration);
 
         return configuration;
@@ -47,6 +47,6 @@ public class AzureFunctionsService : IAzureFunctionsService {
     private async Task<string> GetKeyAsync(ABLEVersion ableVersion, string keyName) {
         // The version enum's string form is the first path segment, so each version resolves its
         // own key set.
-        return await HttpClientFactory.CreateClient("AzureFunctions").GetStringAsync($"{ableVersion}/keys/{keyName}")!;
+        return await HttpClientFactory.CreateClient(HttpClientMetadata.AzureFunctions.Name).GetStringAsync($"{ableVersion}/keys/{keyName}")!;
     }
 }

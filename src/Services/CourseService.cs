@@ -48,11 +48,11 @@ namespace ABLEWeb.Services
             }
 
             string httpClientName = HttpClientMetadata.WebApi.GetName(ableVersion);
-            HttpClient httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", tokens.AccessToken);
+            HttpClient httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, HttpClientMetadata.WebApi.AuthorizationScheme, tokens.AccessToken);
 
             // Once cancellation is requested no request is sent, and the next line returns null
             // without reading the response.
-            HttpResponseMessage? response = cancellationToken.IsCancellationRequested ? null : await httpClient.PutAsJsonAsync($"courses/progression", progression, cancellationToken);
+            HttpResponseMessage? response = cancellationToken.IsCancellationRequested ? null : await httpClient.PutAsJsonAsync("courses/progression", progression, cancellationToken);
             // A failed status never reaches the read: the client's handler throws an
             // HttpResponseException for it.
             return cancellationToken.IsCancellationRequested ? null : await response.Content.ReadFromJsonAsync<CourseProgress>();
@@ -125,7 +125,7 @@ namespace ABLEWeb.Services
             // "G1" and role "Pupil" give "?courseGroup=G1&role=Pupil".
             string queryString = queryParameters.Any() ? "?" + string.Join('&', queryParameters) : string.Empty;
             string httpClientName = HttpClientMetadata.WebApi.GetName(ableVersion);
-            HttpClient httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", tokens.AccessToken);
+            HttpClient httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, HttpClientMetadata.WebApi.AuthorizationScheme, tokens.AccessToken);
 
             return cancellationToken.IsCancellationRequested ? null : await httpClient.GetFromJsonAsync<IEnumerable<CourseProgress>>($"courses/progression{queryString}", cancellationToken);
         }
@@ -188,7 +188,7 @@ namespace ABLEWeb.Services
         public async Task<IEnumerable<DigitalTestResult>?> GetDigitalTestResultsAsync(string organisationCode, string? role = null, CancellationToken cancellationToken = default)
         {
             // The user id comes from the Id claim and becomes part of the results path.
-            string userId = await AuthService.GetClaimAsync<string>((x => x.Id), cancellationToken);
+            string userId = await AuthService.GetClaimAsync<string>(x => x.Id, cancellationToken);
 
             // The sign-in check is skipped when cancellation is already requested, because the
             // method then returns null without any request.
@@ -218,7 +218,7 @@ namespace ABLEWeb.Services
         {
             // The three auth lookups are independent, so they are started together and awaited as
             // one.
-            Task<string> userIdTask = AuthService.GetClaimAsync<string>((x => x.Id), cancellationToken);
+            Task<string> userIdTask = AuthService.GetClaimAsync<string>(x => x.Id, cancellationToken);
             Task<ABLEVersion> ableVersionTask = AuthService.GetABLEVersionAsync(cancellationToken);
             Task<AuthTokens> tokensTask = AuthService.GetTokensAsync(cancellationToken);
 
@@ -227,7 +227,7 @@ namespace ABLEWeb.Services
             string httpClientName = HttpClientMetadata.WebApi.GetName(ableVersionTask.Result);
             // This client is null only when cancelled, and in that case the guarded block below is
             // never entered.
-            HttpClient httpClient = cancellationToken.IsCancellationRequested ? null : HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", tokensTask.Result.AccessToken);
+            HttpClient httpClient = cancellationToken.IsCancellationRequested ? null : HttpClientFactory.CreateAuthenticatedClient(httpClientName, HttpClientMetadata.WebApi.AuthorizationScheme, tokensTask.Result.AccessToken);
 
             DigitalTestResult result = null;
 

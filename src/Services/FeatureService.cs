@@ -60,7 +60,7 @@ namespace ABLEWeb.Services
             }
 
             string httpClientName = HttpClientMetadata.WebApi.GetName(ABLEVersion.ABLE3);
-            HttpClient httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", tokens.AccessToken);
+            HttpClient httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, HttpClientMetadata.WebApi.AuthorizationScheme, tokens.AccessToken);
             IEnumerable<ABLE3Feature>? features = null;
 
             if (!cancellationToken.IsCancellationRequested)
@@ -102,7 +102,7 @@ namespace ABLEWeb.Services
             }
 
             string httpClientName = HttpClientMetadata.WebApi.GetName(ABLEVersion.ABLE4);
-            HttpClient httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", tokens.AccessToken);
+            HttpClient httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, HttpClientMetadata.WebApi.AuthorizationScheme, tokens.AccessToken);
             IEnumerable<ABLE4Feature>? features = null;
 
             if (!cancellationToken.IsCancellationRequested)

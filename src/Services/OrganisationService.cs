@@ -92,7 +92,7 @@ namespace ABLEWeb.Services
 
             if (!cancellationToken.IsCancellationRequested)
             {
-                var httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", authTokens.AccessToken);
+                var httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, HttpClientMetadata.WebApi.AuthorizationScheme, authTokens.AccessToken);
 
                 // A failed status never reaches the read: the client's handler throws an
                 // HttpResponseException for it.
@@ -130,7 +130,7 @@ namespace ABLEWeb.Services
 
             if (!cancellationToken.IsCancellationRequested)
             {
-                var httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", authTokens.AccessToken);
+                var httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, HttpClientMetadata.WebApi.AuthorizationScheme, authTokens.AccessToken);
 
                 var response = await httpClient.PostAsJsonAsync($"appuser/removeschool/{currentUserId}", data);
 

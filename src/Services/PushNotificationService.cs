@@ -42,7 +42,7 @@ namespace ABLEWeb.Services
 
             string httpClientName = HttpClientMetadata.WebApi.GetName(ableVersion);
 
-            var httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", authTokens.AccessToken);
+            var httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, HttpClientMetadata.WebApi.AuthorizationScheme, authTokens.AccessToken);
 
             await httpClient.PatchAsJsonAsync("pushnotifications/seen", dto, cancellationToken);
         }
@@ -63,7 +63,7 @@ namespace ABLEWeb.Services
 
             string httpClientName = HttpClientMetadata.WebApi.GetName(ableVersion);
 
-            var httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, "Bearer", authTokens.AccessToken);
+            var httpClient = HttpClientFactory.CreateAuthenticatedClient(httpClientName, HttpClientMetadata.WebApi.AuthorizationScheme, authTokens.AccessToken);
 
             var httpArgs = "pushnotifications/unseen" +
                 "?idsOnly=false";

@@ -470,7 +470,7 @@ public class Account : ComponentBase
         ModalParameters parameters = new();
         parameters.Add("ParentOrganisation", UserParentOrganisation);
         parameters.Add("ShowRoleSwitcher", false);
-        parameters.Add("Description", $"Enter the role's 4-digit code provided by your admin:");
+        parameters.Add("Description", "Enter the role's 4-digit code provided by your admin:");
         ModalResult result = await ModalService.Show<RoleManagementModal>("Add Role", parameters, options).Result;
 
         if (result.Confirmed)
@@ -587,7 +587,7 @@ public class Account : ComponentBase
         {
             var confirmationParameters = new ConfirmationModalParameters()
             {
-                Message = $"You will receive an email with further instructions. Please note, this will change the password across all platforms.",
+                Message = "You will receive an email with further instructions. Please note, this will change the password across all platforms.",
                 ConfirmationButtonText = "Send Email",
                 CancellationButtonText = "Cancel"
             };
@@ -604,7 +604,7 @@ public class Account : ComponentBase
                 };
                 // Uses the version loaded during initialisation.
                 await AuthService.BeginResetPasswordAsync(beginResetPasswordDto, ABLEVersion);
-                ModalHelperService.ShowActionResult(true, $"Please check your email to reset your password.");
+                ModalHelperService.ShowActionResult(true, "Please check your email to reset your password.");
             }
         }
         catch (HttpResponseException ex)

@@ -149,7 +149,7 @@ namespace ABLEWeb.Pages.DigitalTest
             {
                 if (!course.Modules.Any(x => x.Code == moduleCode))
                 {
-                    throw new ArgumentException($"A module with the specified code does not exist.", nameof(moduleCode));
+                    throw new ArgumentException("A module with the specified code does not exist.", nameof(moduleCode));
                 }
             }
 

@@ -48,7 +48,7 @@ namespace ABLEWeb.Pages.QuickQuiz
             var rows = Items?.Chunk(4);
 
             // Covers both a null Items and a filter that matched no courses.
-            if (GenericEnumerableExtension.IsNullOrEmpty(rows))
+            if (rows.IsNullOrEmpty())
             {
                 builder.AddMarkupContent(16, "<div class=\"row\"><div class=\"col\"><h5>No quizzes could be found.</h5></div></div>");
             }
