@@ -3,8 +3,8 @@ namespace ABLEWeb
     using Microsoft.AspNetCore.Components;
 
     /// <summary>
-    /// Empty partial base that the framework pairs with _Imports.razor; it holds no members of its
-    /// own.
+    /// Empty other half of the class that the framework builds from _Imports.razor; it holds no
+    /// members of its own.
     /// </summary>
     public partial class _Imports
     {

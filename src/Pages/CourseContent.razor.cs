@@ -78,11 +78,11 @@ public class CourseContent : ComponentBase
     /// </summary>
     private string Role;
     /// <summary>
-    /// The course chosen for the specified <see cref="ModuleCode"/>.
+    /// The course chosen for the specified <see cref="CourseCode"/>.
     /// </summary>
     private Course Course;
     /// <summary>
-    /// The module chosen for the specified <see cref="CourseCode"/>.
+    /// The module chosen for the specified <see cref="ModuleCode"/>.
     /// </summary>
     private CourseModule Module;
     /// <summary>
